@@ -108,7 +108,7 @@ public class Block : BMRecycler
 	}
 
 	/** 원하는 지점으로 보간을 하면서 이동 */
-	public Tweener SnapTo(Vector2 pos, bool success)
+	public Tweener SnapTo(Vector2 pos, bool success = false)
 	{
 		isSnapping = true;
 

@@ -55,7 +55,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 				CheckAchievedBombModeTutorial();
 				CheckAchievedPlusModeTutorial();
 				
-				if (Store.UncleBill.IsRich == true){
+				if (PriveLio.Store.UncleBill.IsRich == true){
 						UpdateUIPosByBannerHieght();
 				}
 		}

@@ -775,7 +775,7 @@ public class BlockJam : MonoBehaviour
 									Scene.SendMessage<ResultPopupHandler>("UpdatePresentButtonState");
 								} );
 		}
-		else if (BJHelper.GetCurrentPresentState() == BJConst.FREEGIFT_STATE.CAN_RECIEVE_AFTER_X_HOUR)
+		else if (BJHelper.GetCurrentPresentState() == BJConst.FREEGIFT_STATE.PREPARING)
 		{
 			if (Wallet.GetItemCount("yumyum") < 3 &&
 			   	didShowPresentPopupAutomatically == false)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using tk2dRuntime.TileMap;
 using Holoville.HOTween;
 using PriveLio;
 using PriveLio.Diagnostics;

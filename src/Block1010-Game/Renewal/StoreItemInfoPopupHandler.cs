@@ -1,5 +1,4 @@
 using UnityEngine;
-using tk2dRuntime.TileMap;
 using PriveLio.Diagnostics;
 
 public class StoreItemInfoPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {

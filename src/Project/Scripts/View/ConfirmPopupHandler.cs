@@ -59,7 +59,7 @@ public class ConfirmPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
         if (string.Equals((string)arguments[0], "STORE"))
         {
 	        ItemInfo ii = (ItemInfo)arguments[1];
-            string itemName = (ii.itemType == ItemInfo.ITEM_TYPE.YUMYUM) ? "Yum Yum" : "Undo";
+            string itemName = (ii.itemType == ItemInfo.TYPE.YUMYUM) ? "Yum Yum" : "Undo";
 	        titleLabel.text = string.Format("{0} x{1}", itemName, ii.reward.ToString("N0"));
 	        descriptionLabel.text = "Are you sure you want to buy it?";
 	        UpdateButtonMode(BUTTON_TYPE.TWO);

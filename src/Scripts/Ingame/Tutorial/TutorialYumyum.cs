@@ -1,5 +1,4 @@
 using PriveLio.Diagnostics;
-using PriveLio.Parsing;
 using UnityEngine;
 
 public class TutorialYumyum : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PriveLio.Diagnostics;
-using PriveLio.Parsing;
 using UnityEngine;
 using Holoville.HOTween;
 
