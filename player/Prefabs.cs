@@ -49,7 +49,14 @@ public static partial class Prefabs
 		}
 	}
 
-	static void Register(GameObject prefab) { Resources.Register(prefab.name, prefab); }
+	static void Register(GameObject prefab)
+	{
+		foreach (MonoBehaviour mb in prefab.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			if (mb.GetType().Assembly == typeof(BlockJam).Assembly) AutoFill(mb);
+		}
+		Resources.Register(prefab.name, prefab);
+	}
 
 	#region Building blocks
 	static GameObject Root(string name)

@@ -43,3 +43,32 @@ public static class Start
 		Assert.Empty(Engine.Exceptions.Select(e => e.ToString()));
 	}
 }
+
+/// <summary>
+/// Boards set up through the game's own NewGameForUndo: a plan of tiles and the tray's blocks.
+/// </summary>
+public static class Boards
+{
+	/** 10x10: each tile BASIC and filled unless tile(x, y) says otherwise: {type, blockType, hasBlock} */
+	public static int[][] Plan(System.Func<int, int, int[]> tile)
+	{
+		var plan = new int[100][];
+		for (int y = 0; y < 10; y++)
+			for (int x = 0; x < 10; x++)
+				plan[y * 10 + x] = tile(x, y) ?? new[] { 1, 0, 1 };
+		return plan;
+	}
+
+	public static readonly int[] Empty = { 1, 0, 0 };
+
+	/** disabled tiles on the diagonal and beside (0,0): no row or column of the board can complete */
+	public static int[] NoLine(int x, int y) { return x == y || x + y == 1 ? Disabled : null; }
+	public static readonly int[] Disabled = { 2, 0, 0 };
+
+	public static void Set(BlockJam game, int[][] plan, params int[] trayTypes)
+	{
+		int[][] tray = System.Array.ConvertAll(trayTypes, t => new[] { t, 0 });
+		game.NewGameForUndo(10, 10, plan, tray, game.CurrentScore, game.CurrentGainedGem);
+		Game.Wait(0.5f);
+	}
+}

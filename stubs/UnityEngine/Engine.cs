@@ -259,12 +259,12 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in FindObjectsOfType<MonoBehaviour>()) Invoke(mb, message, value);
 		}
 
-		/** Ends the running game: every object is destroyed, as when the process exits, and the saved prefs are read again. */
+		/** Ends the running game: every object but the assets is destroyed, as when the process exits, and the saved prefs are read again. */
 		public static void Reset()
 		{
 			foreach (Component c in Components())
 			{
-				if (c.transform.parent == null) DestroyTree(c.gameObject);
+				if (c.transform.parent == null && !Resources.IsAsset(c.gameObject)) DestroyTree(c.gameObject);
 			}
 			all.Clear();
 			invokes.Clear();

@@ -87,6 +87,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		public static void Register(string name, Object asset) { assets[name] = asset; }
 		public static Object Load(string name) { Object o; return assets.TryGetValue(name, out o) ? o : null; }
+		internal static bool IsAsset(Object o) { return assets.ContainsValue(o); }
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
