@@ -10,15 +10,12 @@ using Xunit;
 /// </summary>
 public static class Start
 {
-	public static void Fresh(bool firstRun = false)
+	public static void Fresh(bool firstRun = false, bool gift = false)
 	{
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "blockjam-test-prefs.json");
 		PlayerPrefs.DeleteAll();
-		if (!firstRun)
-		{
-			PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
-			PlayerPrefs.SetInt("PromotionPlanner.welcome_gift", 1);
-		}
+		if (!firstRun) PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
+		if (!gift) PlayerPrefs.SetInt("PromotionPlanner.welcome_gift", 1);
 		PlayerPrefs.Save();
 		Again();
 	}
