@@ -594,6 +594,7 @@ public class BlockJam : MonoBehaviour
 		if (CheckBoardHasDetonatedBombs() == true)
 		{
 			yield return StartCoroutine(this.coProcessEndGame(BlockJam.ENDGAME_TYPE.BOMB));
+			Scene.Unlock();
 			yield break;
 		}
 

@@ -1,0 +1,78 @@
+using System.Linq;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+public class BombTests
+{
+	static readonly int[][] EndingBoard = Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y));
+
+	[Fact]
+	public void AClassicGameOf10000UnlocksBomb_TheFirstBombGameShowsItsTutorial()
+	{
+		BlockJam game = Start.Classic();
+		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
+		Game.Wait(1f);
+		Assert.True(Game.Press("OnClickHome"));
+		Assert.True(Game.Press("OnClickOk"));
+		Game.Wait(2f);
+		Assert.True(Game.Press("OnClickPlayBombMode"));
+		Assert.Equal(new[] { "LockedPopup" }, Scene.OpenPopupNames());
+		Assert.True(Game.Press("OnClickClose"));
+		Assert.True(Game.Press("OnClickPlayClassic"));
+		Game.Wait(2f);
+
+		game = Game.Find<BlockJam>();
+		game.NewGameForUndo(10, 10, EndingBoard, new[] { new[] { 0, 0 } }, 9990, 0);
+		Game.Place(game, 1, 0, 0);
+		Game.Wait(5f);
+		Assert.Equal(new[] { "ResultPopup", "UnlockModePopup" }, Scene.OpenPopupNames());
+		Assert.True(DataContainer<Data.Root>.Data.instantSaveData.unlockBombMode);
+		Assert.True(Game.Press("OnClickClose"));
+		Assert.True(Game.Press("OnClickHome"));
+		Game.Wait(2f);
+
+		Assert.True(Game.Press("OnClickPlayBombMode"));
+		Game.Wait(2f);
+		Assert.Equal("PlayScene", Scene.CurrentSceneName());
+		Assert.Equal(BJConst.GAME_MODE.BOMB, Game.Find<BlockJam>().GameMode);
+		Assert.Equal(new[] { "ModeTutorialPopup" }, Scene.OpenPopupNames());
+		Assert.True(Game.Press("OnClickClose"));
+		Assert.True(PlayerPrefs.HasKey("FINISH_TUTORIAL_BOMB"));
+		Start.NoExceptions();
+	}
+
+	[Fact]
+	public void BombsComeOnTheFifthPlacement_OneAtZeroEndsTheGame_RetryIsPlayable()
+	{
+		Start.Fresh();
+		PlayerPrefs.SetInt("FINISH_TUTORIAL_BOMB", 1);
+		PlayerPrefs.SetInt("GAMEMODE", 1);
+		DataContainer<Data.Root>.Data.instantSaveData.unlockBombMode = true;
+		Assert.True(Game.Press("OnClickPlayBombMode"));
+		Game.Wait(2f);
+		BlockJam game = Game.Find<BlockJam>();
+
+		Boards.Set(game, Boards.Plan((x, y) => y == 0 && x < 3 ? null : Boards.Empty), 0, 0, 0);
+		DataContainer<Data.Root>.Data.instantSaveData.placedBlockCount = 4;
+		Game.Place(game, 1, 9, 9);
+		Assert.Equal(1, game.board.Tiles.Count(t => t.HasBomb));
+		Assert.Equal(9, game.board.Tiles.First(t => t.HasBomb).BombTimer);
+
+		int[][] plan = Boards.Plan((x, y) => y == 0 && x < 3 ? null : Boards.Empty);
+		plan[1] = new[] { 1, 0, 1, 1 };
+		Boards.Set(game, plan, 0, 0, 0);
+		Game.Place(game, 1, 9, 9);
+		Assert.Contains("\"BOOOOOM!\"", Game.Screen());
+		Game.Wait(4f);
+		Assert.Equal(new[] { "ResultPopup" }, Scene.OpenPopupNames());
+		Assert.Contains("\"Bomb Explodes!\"", Game.Screen());
+
+		Assert.True(Game.Press("OnClickRetry"));
+		Game.Wait(1f);
+		Assert.Equal(0, game.board.Tiles.Count(t => t.HasBomb));
+		Game.Place(game, 1, 5, 5);
+		Assert.True(game.CurrentScore > 0);
+		Start.NoExceptions();
+	}
+}
