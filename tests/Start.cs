@@ -30,6 +30,14 @@ public static class Start
 	public static BlockJam Classic()
 	{
 		Fresh();
+		return ClassicAgain();
+	}
+
+	/** from the main screen into a Classic game, on the prefs set so far */
+	public static BlockJam ClassicAgain()
+	{
+		PlayerPrefs.Save();
+		Again();
 		Assert.True(Game.Press("OnClickPlayClassic"));
 		Game.Wait(2f);
 		return Game.Find<BlockJam>();
