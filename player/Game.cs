@@ -120,7 +120,7 @@ public static class Game
 	static IEnumerable<tk2dUIItem> Buttons()
 	{
 		return Layers().Reverse().SelectMany(l => l.GetComponentsInChildren<tk2dUIItem>())
-			.Where(i => Method(i) != null && i.GetComponent<BoxCollider>().enabled);
+			.Where(i => Method(i) != null && i.GetComponent<BoxCollider>().enabled && OnScreen(CellOf(i)));
 	}
 
 	static int[] Cell(Camera cam, Vector3 world)
@@ -169,13 +169,17 @@ public static class Game
 	{
 		if (string.IsNullOrEmpty(text)) return;
 		int[] at = Cell(cam, t.position);
-		if (at[0] >= 0 && at[0] < COLUMNS && at[1] >= 0 && at[1] < ROWS)
+		if (OnScreen(at))
 			labels.Add(string.Format("\"{0}\"@{1},{2}", text.Replace("\n", " "), at[0], at[1]));
 	}
 
+	static bool OnScreen(int[] at) { return at[0] >= 0 && at[0] < COLUMNS && at[1] >= 0 && at[1] < ROWS; }
+
+	static int[] CellOf(tk2dUIItem item) { return Cell(Scene.FindCameraForObject(item.gameObject), item.GetComponent<BoxCollider>().bounds.center); }
+
 	static string ButtonText(tk2dUIItem item)
 	{
-		int[] at = Cell(Scene.FindCameraForObject(item.gameObject), item.GetComponent<BoxCollider>().bounds.center);
+		int[] at = CellOf(item);
 		IOSSwitch s = item.GetComponent<IOSSwitch>();
 		tk2dUIToggleButton t = item.GetComponent<tk2dUIToggleButton>();
 		string state = s != null ? (s.IsOn ? ":on" : ":off") : t != null ? (t.IsOn ? ":on" : ":off") : "";

@@ -1,0 +1,63 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+public class TournamentTests
+{
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	/** steps frames until the condition holds, letting the server answer in real time */
+	static void WaitFor(Func<bool> condition)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!condition() && clock.Elapsed.TotalSeconds < 20)
+		{
+			Engine.Step();
+			System.Threading.Thread.Sleep(2);
+		}
+		Assert.True(condition());
+	}
+
+	[Fact]
+	public void OfflineTheRankingAsksForANetwork_ASavedScoreShowsUpInTheRankingWithThePlayersCard()
+	{
+		BlockJam game = Start.Classic();
+		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
+		Game.Wait(1f);
+		Assert.True(Game.Press("OnClickLeaderBoard"));
+		Assert.Contains("Please check your network connection", Game.Screen());
+		Assert.True(Game.Press("OnClickClose"));
+		Assert.True(Game.Press("OnClickCloseArea"));
+		Game.Wait(1f);
+
+		using (var server = new GameServer(FreePort()))
+		{
+			Environment.SetEnvironmentVariable("BLOCKJAM_SERVER", server.Address);
+			try
+			{
+				PlayerPrefs.SetString("PLAYER_ID", "Tester_1");
+				game.NewGameForUndo(10, 10, Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y)), new[] { new[] { 0, 0 } }, 1230, 0);
+				Game.Place(game, 1, 0, 0);
+				Game.Wait(5f);
+				Assert.True(Game.Press("OnClickLeaderboard"));
+				WaitFor(() => Game.Screen().Contains("\"Tester_1\"") && Game.Screen().Contains("\"1,240\""));
+				Assert.Contains("\"#1\"", Game.Screen());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("BLOCKJAM_SERVER", null);
+			}
+		}
+		Start.NoExceptions();
+	}
+}
