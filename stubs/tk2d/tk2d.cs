@@ -122,12 +122,17 @@ public class tk2dUIManager : MonoBehaviour
 		}
 	}
 
-	static Camera CameraOf(Component c)
+	static Camera CameraOf(Component c, Dictionary<Transform, Camera> cameras)
 	{
 		Transform t = c.transform;
 		while (t.parent != null) t = t.parent;
-		Camera cam = t.GetComponentInChildren<Camera>();
-		return cam != null ? cam : Camera.main;
+		Camera cam;
+		if (!cameras.TryGetValue(t, out cam))
+		{
+			cam = t.GetComponent<Camera>() ?? t.GetComponentInChildren<Camera>();
+			cameras[t] = cam = cam != null ? cam : Camera.main;
+		}
+		return cam;
 	}
 
 	/** the front-most active item whose enabled BoxCollider holds the screen point */
@@ -135,10 +140,11 @@ public class tk2dUIManager : MonoBehaviour
 	{
 		tk2dUIItem best = null;
 		float bestDepth = float.MinValue, bestZ = float.MaxValue;
+		var cameras = new Dictionary<Transform, Camera>();
 		foreach (tk2dUIItem item in Engine.FindObjectsOfType<tk2dUIItem>())
 		{
 			BoxCollider box = item.GetComponent<BoxCollider>();
-			Camera cam = CameraOf(item);
+			Camera cam = CameraOf(item, cameras);
 			if (box == null || !box.enabled || cam == null) continue;
 			Bounds b = box.bounds;
 			if (!b.Contains2D(cam.ScreenToWorldPoint(screenPos))) continue;
