@@ -14,6 +14,8 @@ public static class Start
 	{
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "blockjam-test-prefs.json");
 		PlayerPrefs.DeleteAll();
+		PriveLio.SocialInfoReporter.bestScores.Clear();
+		PriveLio.SocialInfoReporter.achievements.Clear();
 		if (!firstRun) PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
 		if (!gift) PlayerPrefs.SetInt("PromotionPlanner.welcome_gift", 1);
 		PlayerPrefs.Save();
