@@ -276,9 +276,9 @@ public static partial class Prefabs
 			GameObject area = Child(h.views[2], "ranking" + m, 0, 12);
 			Child(area, "Container");
 			h.rankingScrollArea[m] = area.AddComponent<tk2dUIScrollableArea>();
-			h.emptyMyScoreUI[m] = Child(h.views[2], "emptyMyScoreUI" + m, 0, -5);
+			h.emptyMyScoreUI[m] = Child(area, "emptyMyScoreUI", 0, -17);
 			Child(h.emptyMyScoreUI[m], "userNameLabel").AddComponent<tk2dTextMesh>();
-			h.myScoreCards[m] = AutoFill(Child(h.views[2], "myScoreCard" + m, 0, -5).AddComponent<UserRankingCard>());
+			h.myScoreCards[m] = AutoFill(Child(area, "myScoreCard", 0, -17).AddComponent<UserRankingCard>());
 			h.podiums[m] = Child(h.views[3], "podium" + m);
 			h.winnerMyRanking[m] = Child(h.podiums[m], "winnerMyRanking").transform;
 			Child(h.winnerMyRanking[m].gameObject, "rankingLabel").AddComponent<tk2dTextMesh>();
