@@ -49,6 +49,9 @@ public class TournamentTests
 				game.NewGameForUndo(10, 10, Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y)), new[] { new[] { 0, 0 } }, 1230, 0);
 				Game.Place(game, 1, 0, 0);
 				Game.Wait(5f);
+				var http = new System.Net.Http.HttpClient();
+				string rank = server.Address + "support/leaderboard/blockjam/weekly_rank.php?playerid=" + SystemInfo.deviceUniqueIdentifier;
+				WaitFor(() => http.GetStringAsync(rank).Result.Contains("1240"));
 				Assert.True(Game.Press("OnClickLeaderboard"));
 				WaitFor(() => Game.Screen().Contains("\"Tester_1\"") && Game.Screen().Contains("\"1,240\""));
 				Assert.Contains("\"#1\"", Game.Screen());
