@@ -5,14 +5,11 @@ using Xunit;
 
 public class BombTests
 {
-	static readonly int[][] EndingBoard = Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y));
-
 	[Fact]
 	public void AClassicGameOf10000UnlocksBomb_TheFirstBombGameShowsItsTutorial()
 	{
 		BlockJam game = Start.Classic();
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickHome"));
 		Assert.True(Game.Press("OnClickOk"));
 		Game.Wait(2f);
@@ -23,9 +20,7 @@ public class BombTests
 		Game.Wait(2f);
 
 		game = Game.Find<BlockJam>();
-		game.NewGameForUndo(10, 10, EndingBoard, new[] { new[] { 0, 0 } }, 9990, 0);
-		Game.Place(game, 1, 0, 0);
-		Game.Wait(5f);
+		Boards.EndGame(game, 9990);
 		Assert.Equal(new[] { "ResultPopup", "UnlockModePopup" }, Scene.OpenPopupNames());
 		Assert.True(DataContainer<Data.Root>.Data.instantSaveData.unlockBombMode);
 		Assert.True(Game.Press("OnClickClose"));

@@ -36,10 +36,7 @@ public class ClassicTests
 		Assert.Equal(0, game.board.Tiles.Count(t => t.HasBlock));
 		Assert.Contains("\"+310\"", Game.Screen());
 
-		// nothing fits after this move, and no line can complete
-		Boards.Set(game, Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y)), 0, 8, 8);
-		Game.Place(game, 1, 0, 0);
-		Game.Wait(5f);
+		Boards.EndGame(game, game.CurrentScore);
 
 		Assert.Equal(new[] { "ResultPopup" }, Scene.OpenPopupNames());
 		string screen = Game.Screen();

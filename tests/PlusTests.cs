@@ -18,10 +18,7 @@ public class PlusTests
 		Assert.True(Game.Press("OnClickPlayClassic"));
 		Game.Wait(2f);
 		BlockJam game = Game.Find<BlockJam>();
-		int[][] ending = Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y));
-		Boards.Set(game, ending, 0);
-		Game.Place(game, 1, 0, 0);
-		Game.Wait(5f);
+		Boards.EndGame(game, 0);
 		Assert.Equal(new[] { "ResultPopup", "UnlockModePopup" }, Scene.OpenPopupNames());
 		Assert.True(DataContainer<Data.Root>.Data.instantSaveData.unlockPlusMode);
 		Assert.True(Game.Press("OnClickClose"));
@@ -36,13 +33,11 @@ public class PlusTests
 		Assert.Equal("bgm_plus", BMSoundHelper.CurrentBGM);
 
 		game = Game.Find<BlockJam>();
-		Boards.Set(game, ending, 6, 7, 8);
+		Boards.Set(game, Boards.Plan((x, y) => Boards.Empty), 6, 7, 8);
 		Assert.Equal(new[] { 5, 5, 6 }, game.blockManager.Blocks.Take(3).Select(b => b.Tiles.Count));
 		Assert.Equal(BJConst.COLOR_PLUSMODE[6], game.blockManager.Blocks[0].Tiles[0].bg.color);
 
-		Boards.Set(game, ending, 0);
-		Game.Place(game, 1, 0, 0);
-		Game.Wait(5f);
+		Boards.EndGame(game, 0);
 		Assert.Equal(10, PlayerPrefs.GetInt("HIGHSCORE_PLUS_AMOUNT"));
 		Assert.Equal(5000, PlayerPrefs.GetInt("HIGHSCORE_AMOUNT"));
 		Start.NoExceptions();

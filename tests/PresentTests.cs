@@ -10,9 +10,7 @@ public class PresentTests
 		Start.Fresh();
 		PlayerPrefs.SetInt("FINISH_TUTORIAL_YUMYUM", 1);
 		BlockJam game = Start.ClassicAgain();
-		Boards.Set(game, Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y)), 0);
-		Game.Place(game, 1, 0, 0);
-		Game.Wait(5f);
+		Boards.EndGame(game, 0);
 
 		Assert.True(Game.Press("OnClickPresent"));
 		Assert.Equal(new[] { "ResultPopup", "PresentPopup" }, Scene.OpenPopupNames());

@@ -27,8 +27,7 @@ public class SaveTests
 		Assert.Equal(tray, Tray(game));
 		Assert.Equal(seed, BMTool.Seed);
 
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickHome"));
 		Assert.True(Game.Press("OnClickOk"));
 		Game.Wait(2f);

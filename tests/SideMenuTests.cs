@@ -11,8 +11,7 @@ public class SideMenuTests
 		Game.Place(game, 1, 0, 0);
 		Assert.True(game.CurrentScore > 0);
 
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickRestart"));
 		Assert.Equal(new[] { "WarningPopup" }, Scene.OpenPopupNames());
 		Assert.True(Game.Press("OnClickOk"));
@@ -20,8 +19,7 @@ public class SideMenuTests
 		Assert.Equal(0, game.CurrentScore);
 		Assert.Equal(0, game.board.Tiles.Count(t => t.HasBlock));
 
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("UpdateStateBGM"));
 		Assert.False(BMSoundHelper.EnableBGM);
 		Assert.Null(BMSoundHelper.CurrentBGM);

@@ -45,6 +45,12 @@ public static class Start
 		return Game.Find<BlockJam>();
 	}
 
+	public static void SideMenu()
+	{
+		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
+		Game.Wait(1f);
+	}
+
 	public static void NoExceptions()
 	{
 		Assert.Empty(Engine.Exceptions.Select(e => e.ToString()));
@@ -71,6 +77,15 @@ public static class Boards
 	/** disabled tiles on the diagonal and beside (0,0): no row or column of the board can complete */
 	public static int[] NoLine(int x, int y) { return x == y || x + y == 1 ? Disabled : null; }
 	public static readonly int[] Disabled = { 2, 0, 0 };
+
+	/** a board where, once a single tile goes on (0,0) at this score, nothing fits: the game ends */
+	public static void EndGame(BlockJam game, int score)
+	{
+		game.NewGameForUndo(10, 10, Plan((x, y) => x == 0 && y == 0 ? Empty : NoLine(x, y)), new[] { new[] { 0, 0 } }, score, game.CurrentGainedGem);
+		Game.Wait(0.5f);
+		Game.Place(game, 1, 0, 0);
+		Game.Wait(5f);
+	}
 
 	public static void Set(BlockJam game, int[][] plan, params int[] trayTypes)
 	{

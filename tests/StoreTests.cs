@@ -11,8 +11,7 @@ public class StoreTests
 		Wallet.Gain("gem", 150);
 		PlayerPrefs.Save();
 		Start.Again();
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickStore"));
 		Game.Wait(1f);
 		Assert.Contains("\"150\"", Game.Screen());

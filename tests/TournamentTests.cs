@@ -32,8 +32,7 @@ public class TournamentTests
 	public void OfflineTheRankingAsksForANetwork_ASavedScoreShowsUpInTheRankingWithThePlayersCard()
 	{
 		BlockJam game = Start.Classic();
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickLeaderBoard"));
 		Assert.Contains("Please check your network connection", Game.Screen());
 		Assert.True(Game.Press("OnClickClose"));
@@ -46,9 +45,7 @@ public class TournamentTests
 			try
 			{
 				PlayerPrefs.SetString("PLAYER_ID", "Tester_1");
-				game.NewGameForUndo(10, 10, Boards.Plan((x, y) => x == 0 && y == 0 ? Boards.Empty : Boards.NoLine(x, y)), new[] { new[] { 0, 0 } }, 1230, 0);
-				Game.Place(game, 1, 0, 0);
-				Game.Wait(5f);
+				Boards.EndGame(game, 1230);
 				var http = new System.Net.Http.HttpClient();
 				string rank = server.Address + "support/leaderboard/blockjam/weekly_rank.php?playerid=" + SystemInfo.deviceUniqueIdentifier;
 				WaitFor(() => http.GetStringAsync(rank).Result.Contains("1240"));

@@ -35,8 +35,7 @@ public class TutorialTests
 		Start.Again();
 		Assert.Empty(Scene.OpenPopupNames());
 
-		Assert.True(Game.Press("OnDownSideMenuOnOffButton"));
-		Game.Wait(1f);
+		Start.SideMenu();
 		Assert.True(Game.Press("OnClickAbout"));
 		Assert.True(Game.Press("OnClickTutorials"));
 		Assert.Equal(new[] { "TutorialPopup" }, Scene.OpenPopupNames());
