@@ -56,12 +56,26 @@ public static partial class Prefabs
 		return root;
 	}
 
+	/** a popup of one text and its buttons */
+	static GameObject Simple<T>(string name, string text, params string[] buttons) where T : MonoBehaviour
+	{
+		GameObject root = Root(name);
+		Popup<T>(root);
+		Label(root, "text", 0, 4, text);
+		foreach (string m in buttons) Button(root, m);
+		return root;
+	}
+
+	/** a text on each view */
+	static GameObject[] Captions(GameObject[] views, params string[] texts)
+	{
+		for (int i = 0; i < texts.Length; i++) Label(views[i], "text", 0, 4, texts[i]);
+		return views;
+	}
+
 	static GameObject AboutPopup()
 	{
-		GameObject root = Root("AboutPopup");
-		Popup<AboutPopupHandler>(root);
-		foreach (string m in new[] { "OnClickTutorials", "OnClickRate", "OnClickSendFeedBack", "OnClickClose" }) Button(root, m);
-		return root;
+		return Simple<AboutPopupHandler>("AboutPopup", "Block Jam", "OnClickTutorials", "OnClickRate", "OnClickSendFeedBack", "OnClickClose");
 	}
 
 	static GameObject ConfirmPopup()
@@ -91,39 +105,26 @@ public static partial class Prefabs
 	{
 		GameObject root = Root("FanLetterPopup");
 		FanLetterPopupHandler h = Popup<FanLetterPopupHandler>(root);
-		h.steps = Views(root, "steps", new[] { "SendFeedBack" }, new string[0]);
-		Label(h.steps[0], "text", 0, 4, "Send us a fan letter and get 3 Yum Yums!");
-		Label(h.steps[1], "text", 0, 4, "Thank you! 3 Yum Yums for you.");
+		h.steps = Captions(Views(root, "steps", new[] { "SendFeedBack" }, new string[0]), "Send us a fan letter and get 3 Yum Yums!", "Thank you! 3 Yum Yums for you.");
 		Button(root, "OnClickClose");
 		return root;
 	}
 
 	static GameObject GiftPopup()
 	{
-		GameObject root = Root("GiftPopup");
-		Popup<GiftPopupHandler>(root);
-		Label(root, "text", 0, 4, "A gift for you!");
-		Button(root, "OnClickClaim");
-		return root;
+		return Simple<GiftPopupHandler>("GiftPopup", "A gift for you!", "OnClickClaim");
 	}
 
 	static GameObject HavingFunPopup()
 	{
-		GameObject root = Root("HavingFunPopup");
-		Popup<HavingFunPopupHandler>(root);
-		Label(root, "text", 0, 4, "Having fun? Rate Block Jam!");
-		Button(root, "OnClickRate");
-		Button(root, "OnClickClose");
-		return root;
+		return Simple<HavingFunPopupHandler>("HavingFunPopup", "Having fun? Rate Block Jam!", "OnClickRate", "OnClickClose");
 	}
 
 	static GameObject LockedPopup()
 	{
 		GameObject root = Root("LockedPopup");
 		LockedPopupHandler h = Popup<LockedPopupHandler>(root, "plusModeCounterLabel", Label(root, "plusModeCounterLabel", 0, 0));
-		h.modes = Views(root, "modes", new string[0], new string[0]);
-		Label(h.modes[0], "text", 0, 4, "Score 10,000 in Classic to unlock Bomb");
-		Label(h.modes[1], "text", 0, 4, "Play 20 games to unlock Plus");
+		h.modes = Captions(Views(root, "modes", new string[0], new string[0]), "Score 10,000 in Classic to unlock Bomb", "Play 20 games to unlock Plus");
 		Button(root, "OnClickClose");
 		return root;
 	}
@@ -132,9 +133,7 @@ public static partial class Prefabs
 	{
 		GameObject root = Root("ModeTutorialPopup");
 		ModeTutorialPopupHandler h = Popup<ModeTutorialPopupHandler>(root);
-		h.modes = Views(root, "modes", new string[0], new string[0]);
-		Label(h.modes[0], "text", 0, 4, "Clear a bomb's line before it reaches 0!");
-		Label(h.modes[1], "text", 0, 4, "Plus mode: new shapes!");
+		h.modes = Captions(Views(root, "modes", new string[0], new string[0]), "Clear a bomb's line before it reaches 0!", "Plus mode: new shapes!");
 		h.bomb = AutoFill(Child(h.modes[0], "bomb", 0, 1).AddComponent<Bomb>());
 		Button(root, "OnClickClose");
 		return root;
@@ -186,9 +185,7 @@ public static partial class Prefabs
 	{
 		GameObject root = Root("StoreItemInfoPopup");
 		StoreItemInfoPopupHandler h = Popup<StoreItemInfoPopupHandler>(root);
-		h.items = Views(root, "items", new string[0], new string[0]);
-		Label(h.items[0], "text", 0, 4, "Yum Yum eats a block you can't place.");
-		Label(h.items[1], "text", 0, 4, "Undo takes back your last move.");
+		h.items = Captions(Views(root, "items", new string[0], new string[0]), "Yum Yum eats a block you can't place.", "Undo takes back your last move.");
 		h.closeAreaCollider = Button(root, "OnClickClose", null, 0, 0, 20, 36).GetComponent<BoxCollider>();
 		h.closeAreaCollider.transform.localPosition = new Vector3(0, 0, 5);
 		h.closeButtonCollider = Button(root, "OnClickClose").GetComponent<BoxCollider>();
@@ -230,20 +227,14 @@ public static partial class Prefabs
 	{
 		GameObject root = Root("UnlockModePopup");
 		UnlockModePopupHandler h = Popup<UnlockModePopupHandler>(root);
-		h.modes = Views(root, "modes", new string[0], new string[0]);
-		Label(h.modes[0], "text", 0, 4, "Bomb mode unlocked!");
-		Label(h.modes[1], "text", 0, 4, "Plus mode unlocked!");
+		h.modes = Captions(Views(root, "modes", new string[0], new string[0]), "Bomb mode unlocked!", "Plus mode unlocked!");
 		Button(root, "OnClickClose");
 		return root;
 	}
 
 	static GameObject UpdateNoticePopup()
 	{
-		GameObject root = Root("UpdateNoticePopup");
-		Popup<UpdateNoticePopupHandler>(root);
-		Label(root, "text", 0, 4, "New: Undo! Take back up to 3 moves a game.");
-		Button(root, "OnClickClose");
-		return root;
+		return Simple<UpdateNoticePopupHandler>("UpdateNoticePopup", "New: Undo! Take back up to 3 moves a game.", "OnClickClose");
 	}
 
 	static GameObject WarningPopup()
