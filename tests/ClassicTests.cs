@@ -11,13 +11,14 @@ public class ClassicTests
 		BlockJam game = Start.Classic();
 		Block block = game.blockManager.Blocks[0];
 		int tiles = block.TileCount;
+		int[,] shape = block.Matrix;
+		var cells = Enumerable.Range(0, 100).Where(i => i / 10 < shape.GetLength(0) && i % 10 < shape.GetLength(1) && shape[i / 10, i % 10] == 1);
 		Assert.Equal(100, game.board.Tiles.Count);
 
 		Game.Place(game, 1, 0, 0);
 
 		Assert.Equal(tiles * 10, game.CurrentScore);
-		Assert.Equal(tiles, game.board.Tiles.Count(t => t.HasBlock));
-		Assert.True(game.board.Tiles[0].HasBlock || game.board.Tiles[1].HasBlock);
+		Assert.Equal(cells.ToArray(), game.board.Tiles.Where(t => t.HasBlock).Select(t => t.Index).ToArray());
 		Assert.Equal(3, game.blockManager.Blocks.Take(3).Count(b => b.State == RECYCLE_STATE.OCCUPIED));
 		Start.NoExceptions();
 	}
