@@ -37,8 +37,8 @@ public static class Game
 
 	public static void Wait(float seconds) { Engine.Step(seconds); }
 
-	public static Vector3 ScreenOf(float col, float row) { return new Vector3(col * CELL_W + CELL_W / 2f, Screen(row), 0); }
-	static float Screen(float row) { return 1280 - (row * CELL_H + CELL_H / 2f); }
+	public static Vector3 ScreenOf(float col, float row) { return new Vector3(col * CELL_W + CELL_W / 2f, PixelY(row), 0); }
+	static float PixelY(float row) { return 1280 - (row * CELL_H + CELL_H / 2f); }
 
 	public static void Tap(Vector3 screen)
 	{
