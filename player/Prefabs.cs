@@ -218,12 +218,19 @@ public static partial class Prefabs
 		return go;
 	}
 
-	static GameObject BlockTilePrefab()
+	/** an inactive prefab touched where its tile is drawn */
+	static GameObject TilePrefab(string name)
 	{
-		var go = new GameObject("blockTile");
+		var go = new GameObject(name);
 		go.SetActive(false);
 		Touchable(go, TILE, TILE);
 		go.AddComponent<tk2dUIItem>();
+		return go;
+	}
+
+	static GameObject BlockTilePrefab()
+	{
+		GameObject go = TilePrefab("blockTile");
 		BlockTile tile = go.AddComponent<BlockTile>();
 		tile.bg = Sprite<tk2dSlicedSprite>(go, "piece", 0, 0, 0, TILE * 0.95f, TILE * 0.95f);
 		tile.dropShadow = Sprite<tk2dSlicedSprite>(go, "dropShadow", 0, -0.1f, 0.1f, 0, 0, false);
@@ -233,10 +240,7 @@ public static partial class Prefabs
 
 	static GameObject BoardTilePrefab()
 	{
-		var go = new GameObject("boardTile");
-		go.SetActive(false);
-		Touchable(go, TILE, TILE);
-		go.AddComponent<tk2dUIItem>();
+		GameObject go = TilePrefab("boardTile");
 		BoardTile tile = go.AddComponent<BoardTile>();
 		GameObject types = Child(go, "typeElements");
 		tile.typeElements = new GameObject[6];
