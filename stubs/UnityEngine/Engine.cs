@@ -103,7 +103,7 @@ namespace UnityEngine
 		internal struct Pending { public MonoBehaviour owner; public string method; public float at; }
 		internal static readonly List<Pending> invokes = new List<Pending>();
 		static readonly List<Component> all = new List<Component>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static void Register(Component c) { all.Add(c); }
 
@@ -125,7 +125,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + "." + name;
+			var key = (type, name);
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
@@ -232,7 +232,7 @@ namespace UnityEngine
 				if (mb == null || !mb.started || mb.destroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
 				Invoke(mb, "Update");
 			}
-			foreach (Component c in Components())
+			foreach (Component c in live)
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.coroutines.Count == 0) continue;
