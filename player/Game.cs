@@ -110,16 +110,17 @@ public static class Game
 		return s != null ? s.method : t != null ? t.method : item.clickMethod ?? item.downMethod;
 	}
 
-	static IEnumerable<GameObject> Layers()
+	/** the cameras of the layers on the screen, back to front: the scene and overlay, or the popups from the topmost one */
+	static IEnumerable<Camera> Layers()
 	{
-		var roots = Engine.FindObjectsOfType<Camera>().OrderBy(c => c.depth).Select(c => c.gameObject).ToList();
-		int top = roots.FindLastIndex(r => r.name.EndsWith("Popup"));
-		return top < 0 ? roots : roots.Skip(top);
+		var cams = Engine.FindObjectsOfType<Camera>().OrderBy(c => c.depth).ToList();
+		int top = cams.FindLastIndex(c => c.transform.parent.name.EndsWith("Popup"));
+		return top < 0 ? cams : cams.Skip(top);
 	}
 
 	static IEnumerable<tk2dUIItem> Buttons()
 	{
-		return Layers().Reverse().SelectMany(l => l.GetComponentsInChildren<tk2dUIItem>())
+		return Layers().Reverse().SelectMany(c => c.transform.parent.GetComponentsInChildren<tk2dUIItem>())
 			.Where(i => Method(i) != null && i.GetComponent<BoxCollider>().enabled && OnScreen(CellOf(i)));
 	}
 
@@ -137,9 +138,9 @@ public static class Game
 		var map = new char[ROWS, COLUMNS];
 		for (int r = 0; r < ROWS; r++) for (int c = 0; c < COLUMNS; c++) map[r, c] = ' ';
 		var labels = new List<string>();
-		foreach (GameObject layer in Layers())
+		foreach (Camera cam in Layers())
 		{
-			Camera cam = layer.GetComponent<Camera>();
+			Transform layer = cam.transform.parent;
 			foreach (Renderer rd in layer.GetComponentsInChildren<Renderer>().OrderByDescending(x => x.transform.position.z))
 			{
 				char g;

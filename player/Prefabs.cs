@@ -63,7 +63,7 @@ public static partial class Prefabs
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
-		go.AddComponent<Camera>();
+		Child(go, "camera").AddComponent<Camera>();
 		buttonSlots[go] = 0;
 		return go;
 	}
@@ -182,7 +182,7 @@ public static partial class Prefabs
 
 	static object Make(Type type, GameObject parent, string name)
 	{
-		if (type == typeof(Camera)) return RootOf(parent).GetComponent<Camera>();
+		if (type == typeof(Camera)) return Scene.FindCameraForObject(parent);
 		if (type == typeof(GameObject)) return Child(parent, name);
 		if (type == typeof(Transform)) return Child(parent, name).transform;
 		if (!typeof(Component).IsAssignableFrom(type)) return null;
@@ -204,7 +204,7 @@ public static partial class Prefabs
 
 	static T Popup<T>(GameObject root, params object[] fields) where T : MonoBehaviour
 	{
-		var all = new List<object>(fields) { "cam", root.GetComponent<Camera>(), "curtain", Curtain(root) };
+		var all = new List<object>(fields) { "cam", Scene.FindCameraForObject(root), "curtain", Curtain(root) };
 		return Handler<T>(root, all.ToArray());
 	}
 	#endregion
@@ -269,7 +269,7 @@ public static partial class Prefabs
 		Label(bombLock, "text", 0, -5, "Bomb: locked");
 		GameObject plusLock = Child(root, "plusModeLock");
 		Label(plusLock, "text", 0, -6.5f, "Plus: locked");
-		MainSceneHandler h = Handler<MainSceneHandler>(root, "cam", root.GetComponent<Camera>(), "curtain", Child(root, "curtain"),
+		MainSceneHandler h = Handler<MainSceneHandler>(root, "cam", Scene.FindCameraForObject(root), "curtain", Child(root, "curtain"),
 			"bombModeLock", bombLock, "plusModeLock", plusLock);
 		h.playButton = Button(root, "OnClickPlayClassic").transform;
 		Button(root, "OnClickPlayBombMode");
@@ -300,7 +300,7 @@ public static partial class Prefabs
 		}
 
 		BlockJam blockJam = BuildBlockJam(form, root, undo, false);
-		Handler<PlaySceneHandler>(root, "cam", root.GetComponent<Camera>(), "curtain", Child(root, "curtain"), "blockJam", blockJam,
+		Handler<PlaySceneHandler>(root, "cam", Scene.FindCameraForObject(root), "curtain", Child(root, "curtain"), "blockJam", blockJam,
 			"currentScoreLabel", score, "highscoreLabel", highscore, "bestScoreUI", best, "tutorialYumyum", blockJam.tutorialYumyum.gameObject,
 			"form", form.transform, "undoButtons", undo);
 		return root;
@@ -310,7 +310,7 @@ public static partial class Prefabs
 	public static BlockJam BuildBlockJam(GameObject parent, GameObject layer, BJUndo[] undo, bool tutorial)
 	{
 		GameObject go = Child(parent, "BlockJam");
-		Camera cam = layer.GetComponent<Camera>();
+		Camera cam = Scene.FindCameraForObject(layer);
 		Board board = Child(go, "Board", 0, BOARD_Y).AddComponent<Board>();
 		board.boardContainer = Child(board.gameObject, "container").transform;
 		BlockManager manager = Child(go, "BlockManager", 0, TRAY_Y, -2).AddComponent<BlockManager>();
@@ -410,7 +410,7 @@ public static partial class Prefabs
 			}
 		}
 
-		SideMenuOverlayHandler h = Handler<SideMenuOverlayHandler>(root, "cam", root.GetComponent<Camera>(), "curtain", Child(root, "curtain"),
+		SideMenuOverlayHandler h = Handler<SideMenuOverlayHandler>(root, "cam", Scene.FindCameraForObject(root), "curtain", Child(root, "curtain"),
 			"sideMenuContainer", container.transform, "sideMenuSwitchBtn", switchBtn.transform, "forMainSceneUI", uis[0], "forPlaySceneUI", uis[1],
 			"btnCloseArea", closeArea, "switchBGM", switches[states[0]], "switchSFX", switches[states[1]],
 			"switchTheme", switches[states[2]], "switchHighQuality", switches[states[3]]);

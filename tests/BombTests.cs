@@ -70,4 +70,27 @@ public class BombTests
 		Assert.True(game.CurrentScore > 0);
 		Start.NoExceptions();
 	}
+
+	[Fact]
+	public void BombsLeftOnTheBoardOfAGameLeftForHomeDoNotKeepBombsFromTheNextGame()
+	{
+		Start.Fresh();
+		PlayerPrefs.SetInt("FINISH_TUTORIAL_BOMB", 1);
+		DataContainer<Data.Root>.Data.instantSaveData.unlockBombMode = true;
+		Assert.True(Game.Press("OnClickPlayBombMode"));
+		Game.Wait(2f);
+		Boards.Set(Game.Find<BlockJam>(), Boards.Plan((x, y) => y == 0 && x < 4 ? new[] { 1, 0, 1, 9 } : Boards.Empty), 0, 0, 0);
+		Start.SideMenu();
+		Assert.True(Game.Press("OnClickHome"));
+		Assert.True(Game.Press("OnClickOk"));
+		Game.Wait(2f);
+
+		Assert.True(Game.Press("OnClickPlayBombMode"));
+		Game.Wait(2f);
+		BlockJam game = Game.Find<BlockJam>();
+		DataContainer<Data.Root>.Data.instantSaveData.placedBlockCount = 4;
+		Game.Place(game, 1, 5, 5);
+		Assert.Equal(1, game.board.Tiles.Count(t => t.HasBomb));
+		Start.NoExceptions();
+	}
 }

@@ -11,6 +11,13 @@ public class BMRecycler : MonoBehaviour
 	public virtual void Release()
 	{
 	}
+
+	// still in use when its scene goes: let go as if abandoned
+	void OnDestroy()
+	{
+		if (State == RECYCLE_STATE.OCCUPIED)
+			Release();
+	}
 }
 
 /// <summary>
