@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json;
 using PriveLio;
 using UnityEngine;
 using Xunit;
@@ -38,12 +39,17 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void TheOlderSaveRecordIsMigratedOnce()
+	public void TheOlderSaveRecordIsMigrated_ItsGameInProgressComesBack()
 	{
 		Start.Fresh();
 		PlayerPrefs.DeleteKey("InstantSaveMigration");
 		PlayerPrefs.DeleteKey("BlockJam_Save");
-		PlayerPrefs.SetString(Data.GameData.SAVE_KEY, "{\"isBlackTheme\":true,\"unlockBombMode\":true,\"savefirstSeed\":42}");
+		var old = new Data.SaveData
+		{
+			isBlackTheme = true, unlockBombMode = true, savefirstSeed = 42, saveCurrentScore = 1234, saveBoardSize = new[] { 10, 10 },
+			saveBoardState = Boards.Plan((x, y) => y == 0 && x < 3 ? null : Boards.Empty), saveBlockManagerState = new[] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 2, 0 } },
+		};
+		PlayerPrefs.SetString(Data.GameData.SAVE_KEY, JsonSerializer.Serialize(old, new JsonSerializerOptions { IncludeFields = true }));
 		PlayerPrefs.Save();
 
 		Start.Again();
@@ -52,6 +58,9 @@ public class SaveTests
 		Assert.True(save.isBlackTheme && save.unlockBombMode);
 		Assert.Equal(42, save.savefirstSeed);
 		Assert.Equal("Black", BMThemeHelper.ThemeName);
-		Assert.Equal("MainScene", Scene.CurrentSceneName());
+		Assert.Equal("PlayScene", Scene.CurrentSceneName());
+		BlockJam game = Game.Find<BlockJam>();
+		Assert.Equal(1234, game.CurrentScore);
+		Assert.Equal(new[] { 0, 1, 2 }, Filled(game));
 	}
 }

@@ -28,7 +28,7 @@ namespace Data
 		public int saveLastSeed;
 		public int savefirstSeed;
 		public bool unlockPlusMode;
-		public int saveCurrentGainedGem = -1;
+		public int saveCurrentGainedGem;
 		public int placedBlockCount;
 		public int useableYumyumCount = BJConst.MAX_YUMYUM_COUNT_PER_PLAY;
 		public int useableUndoCount = BJConst.MAX_UNDO_COUNT_PER_PLAY;
