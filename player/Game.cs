@@ -17,7 +17,7 @@ public static class Game
 	static readonly Dictionary<string, char> glyphs = new Dictionary<string, char>
 	{
 		{ "tile", '.' }, { "block", '#' }, { "shadow", '+' }, { "piece", 'o' }, { "bomb", 'B' }, { "Yumyum", 'Y' }, { "yumyum", 'Y' },
-		{ "bg", '|' }, { "sideMenuSwitchBtn", 'M' },
+		{ "bg", '|' }, { "switch", 'M' },
 	};
 
 	/** starts the game as a new process would: the saved prefs read, then Director */
@@ -102,6 +102,9 @@ public static class Game
 	}
 
 	public static T Find<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	/** the game of the topmost layer on the screen that holds one */
+	public static BlockJam TopGame() { return Layers().Reverse().Select(c => c.transform.parent.GetComponentInChildren<BlockJam>()).FirstOrDefault(g => g != null); }
 
 	static string Method(tk2dUIItem item)
 	{

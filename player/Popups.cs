@@ -42,7 +42,9 @@ public static partial class Prefabs
 			GameObject slide = Child(missions[i], "SlideObjects");
 			var objects = new List<Transform> { Label(slide, "text", 0, 14, texts[i]).transform };
 			if (i == 0) objects.Add(Label(slide, "score", 0, 13, "Nice move!").transform);
-			slide.AddComponent<SlideObejctsInOrder>().objects = objects.ToArray();
+			SlideObejctsInOrder slider = slide.AddComponent<SlideObejctsInOrder>();
+			slider.objects = objects.ToArray();
+			slider.animationDistance = 40f;
 			if (i % 2 == 0)
 			{
 				GameObject finger = Child(missions[i], "finger", 0, 0, -5);
@@ -123,8 +125,9 @@ public static partial class Prefabs
 	static GameObject LockedPopup()
 	{
 		GameObject root = Root("LockedPopup");
-		LockedPopupHandler h = Popup<LockedPopupHandler>(root, "plusModeCounterLabel", Label(root, "plusModeCounterLabel", 0, 0));
+		LockedPopupHandler h = Popup<LockedPopupHandler>(root);
 		h.modes = Captions(Views(root, "modes", new string[0], new string[0]), "Score 10,000 in Classic to unlock Bomb", "Play 20 games to unlock Plus");
+		h.plusModeCounterLabel = Label(h.modes[1], "plusModeCounterLabel", 0, 0);
 		Button(root, "OnClickClose");
 		return root;
 	}
@@ -150,7 +153,7 @@ public static partial class Prefabs
 		h.timeLeftLabels = new TextMesh[4];
 		for (int i = 0; i < 4; i++) h.timeLeftLabels[i] = Label(h.views[1], "timeLeft" + "DHMS"[i], -4.5f + i * 3, 5);
 		h.giftBoxForOpen = Child(h.views[2], "giftBoxForOpen").transform;
-		h.toggleNotification = Toggle<tk2dUIToggleButton>(root, "UpdateStateNotification", root);
+		h.toggleNotification = Toggle<tk2dUIToggleButton>(h.views[1], "UpdateStateNotification", root);
 		return root;
 	}
 

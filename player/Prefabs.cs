@@ -367,9 +367,9 @@ public static partial class Prefabs
 		GameObject container = Child(anchor, "sideMenuContainer");
 		GameObject bg = Sprite<tk2dSprite>(Child(container, "AnchorUC"), "bg", SIDE_MENU_WIDTH / 2, 0, 0.5f, SIDE_MENU_WIDTH, 36.8f).gameObject;
 		bg.name = "bg";
-		GameObject switchBtn = Child(container, "sideMenuSwitchBtn", SIDE_MENU_WIDTH + 0.4f, 17.25f, -1);
-		Touchable(switchBtn, 1.4f, 2.3f);
-		switchBtn.AddComponent<Renderer>().size = new Vector3(1.15f, 2.3f, 0);
+		GameObject switchBtn = Child(container, "sideMenuSwitchBtn", SIDE_MENU_WIDTH, 17.25f, -1);
+		Touchable(switchBtn, 1.4f, 2.3f).center = new Vector3(0.7f, 0, 0);
+		Child(switchBtn, "switch", 0.6f).AddComponent<Renderer>().size = new Vector3(1.15f, 2.3f, 0);
 		tk2dUIItem switchItem = switchBtn.AddComponent<tk2dUIItem>();
 		switchItem.target = root;
 		switchItem.downMethod = "OnDownSideMenuOnOffButton";

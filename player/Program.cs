@@ -43,7 +43,7 @@ public static class Program
 			case "tap": Game.Tap(Game.ScreenOf(F(w[1]), F(w[2]))); Game.Wait(0.5f); return true;
 			case "drag": Game.Drag(Game.ScreenOf(F(w[1]), F(w[2])), Game.ScreenOf(F(w[3]), F(w[4]))); return true;
 			case "place":
-				BlockJam game = Game.Find<BlockJam>();
+				BlockJam game = Game.TopGame();
 				if (game == null) return false;
 				Game.Place(game, int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]));
 				return true;

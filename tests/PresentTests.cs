@@ -14,9 +14,16 @@ public class PresentTests
 
 		Assert.True(Game.Press("OnClickPresent"));
 		Assert.Equal(new[] { "ResultPopup", "PresentPopup" }, Scene.OpenPopupNames());
+		Assert.DoesNotContain("UpdateStateNotification", Game.Screen());
 		Assert.True(Game.Press("OnClickRequest"));
 		Assert.Equal(BJConst.FREEGIFT_STATE.PREPARING, BJHelper.GetCurrentPresentState());
 		Assert.Contains("\"23\"", Game.Screen());
+		Assert.Single(Alarm.registered);
+		Assert.True(Game.Press("UpdateStateNotification"));
+		Assert.Equal((int)Flag.OFF, PlayerPrefs.GetInt("NEED_NOTIFICATION"));
+		Assert.Empty(Alarm.registered);
+		Assert.True(Game.Press("UpdateStateNotification"));
+		Assert.Equal((int)Flag.ON, PlayerPrefs.GetInt("NEED_NOTIFICATION"));
 		Assert.Single(Alarm.registered);
 		Assert.True(Game.Press("OnClickOkFromPrepareing"));
 

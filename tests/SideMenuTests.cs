@@ -23,6 +23,8 @@ public class SideMenuTests
 		Assert.True(Game.Press("UpdateStateBGM"));
 		Assert.False(BMSoundHelper.EnableBGM);
 		Assert.Null(BMSoundHelper.CurrentBGM);
+		Start.SideMenu();
+		Assert.False(Game.Find<SideMenuOverlayHandler>().IsShowing);
 		Application.Quit();
 
 		Start.Again();
