@@ -265,17 +265,28 @@ public static partial class Prefabs
 		h.winnerMyRanking = new Transform[3];
 		h.myScoreCards = new UserRankingCard[3];
 		h.podiums = new GameObject[3];
+		h.emptyRankingNotice = new GameObject[3];
+		string[] winnerFields = { "classicWinners", "bombWinners", "plusWinners" };
 		for (int m = 0; m < 3; m++)
 		{
 			GameObject area = Child(h.views[2], "ranking" + m, 0, 12);
 			Child(area, "Container");
 			h.rankingScrollArea[m] = area.AddComponent<tk2dUIScrollableArea>();
+			h.emptyRankingNotice[m] = Child(area, "NoScoreCenterText");
+			Label(h.emptyRankingNotice[m], "text", 0, -6, "No scores yet this week");
 			h.emptyMyScoreUI[m] = Child(area, "emptyMyScoreUI", 0, -17);
 			Child(h.emptyMyScoreUI[m], "userNameLabel").AddComponent<tk2dTextMesh>();
 			h.myScoreCards[m] = AutoFill(Child(area, "myScoreCard", 0, -17).AddComponent<UserRankingCard>());
 			h.podiums[m] = Child(h.views[3], "podium" + m);
 			h.winnerMyRanking[m] = Child(h.podiums[m], "winnerMyRanking").transform;
 			Child(h.winnerMyRanking[m].gameObject, "rankingLabel").AddComponent<tk2dTextMesh>();
+			var winners = new WinnerOnPodium[3];
+			for (int i = 0; i < 3; i++)
+			{
+				winners[i] = AutoFill(Child(h.podiums[m], "winner" + i, 0, 8 - i * 3).AddComponent<WinnerOnPodium>());
+				winners[i].scoreLabel.transform.localPosition = new Vector3(0, -1.15f, 0);
+			}
+			Set(h, winnerFields[m], winners);
 		}
 		h.rankingTabs = new[] { "OnClickRankingBoardClassicTab", "OnClickRankinBoardBombTab", "OnClickRankinBoardPlusTab" }
 			.Select(m => Toggle<tk2dUIToggleButton>(h.views[2], m, root));

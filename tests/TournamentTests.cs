@@ -28,8 +28,16 @@ public class TournamentTests
 		Assert.True(condition());
 	}
 
+	/** a score sent to the server's save API as another player's game would send it */
+	static void Seed(System.Net.Http.HttpClient http, GameServer server, string mode, string player, int points)
+	{
+		string table = "blockjam_weekly_" + mode + "_" + BJTournament.GetBaseDateOfWeek(DateTime.UtcNow.AddDays(-7)).ToString("yyMMdd");
+		string body = "{\"table\":\"" + table + "\",\"playerid\":\"" + player + "\",\"playername\":\"" + player + "\",\"points\":" + points + ",\"allowduplicates\":false}";
+		Assert.True(http.PostAsync(server.Address + "leaderboards/save", new System.Net.Http.StringContent(body)).Result.IsSuccessStatusCode);
+	}
+
 	[Fact]
-	public void OfflineTheRankingAsksForANetwork_ASavedScoreShowsUpInTheRankingWithThePlayersCard()
+	public void OfflineTheRankingAsksForANetwork_LastWeeksWinnersShowOnTheirModesTab_ASavedScoreShowsUpInTheRankingWithThePlayersCard()
 	{
 		BlockJam game = Start.Classic();
 		Start.SideMenu();
@@ -47,9 +55,18 @@ public class TournamentTests
 				PlayerPrefs.SetString("PLAYER_ID", "Tester_1");
 				Boards.EndGame(game, 1230);
 				var http = new System.Net.Http.HttpClient();
+				Seed(http, server, "classic", "ClassicChamp", 900);
+				Seed(http, server, "classic", "ClassicSecond", 800);
+				Seed(http, server, "bomb", "BombChamp", 700);
+				Seed(http, server, "bomb", SystemInfo.deviceUniqueIdentifier, 100);
 				string rank = server.Address + "support/leaderboard/blockjam/weekly_rank.php?playerid=" + SystemInfo.deviceUniqueIdentifier;
 				WaitFor(() => http.GetStringAsync(rank).Result.Contains("1240"));
 				Assert.True(Game.Press("OnClickLeaderboard"));
+				WaitFor(() => Game.Screen().Contains("\"ClassicChamp\""));
+				Assert.True(Game.Press("OnClickWinnerBombTab"));
+				Assert.Contains("\"BombChamp\"", Game.Screen());
+				Assert.DoesNotContain("ClassicChamp", Game.Screen());
+				Assert.True(Game.Press("OnClickViewWinnerOK"));
 				WaitFor(() => Game.Screen().Contains("\"Tester_1\"") && Game.Screen().Contains("\"1,240\""));
 				Assert.Contains("\"#1\"", Game.Screen());
 			}

@@ -23,9 +23,10 @@ namespace UnityEngine
 		internal bool done;
 		internal Func<bool> waitUntil;
 
+		/** one step at most a call: a yielded coroutine resumes no earlier than a later frame, as in Unity */
 		internal void Advance()
 		{
-			while (!done && (waitUntil == null || waitUntil()))
+			if (!done && (waitUntil == null || waitUntil()))
 			{
 				waitUntil = null;
 				bool more;
