@@ -43,10 +43,11 @@ namespace PriveLio
 		{
 			var cells = new HashSet<Point>(blocks);
 			var edges = new Dictionary<Vector2, Vector2>();
-			float h = blockScale * 0.5f;
+			// keyed on the cells' own corners, which are exact, and scaled once a loop is traced
+			float h = 0.5f;
 			foreach (Point p in cells)
 			{
-				Vector2 c = new Vector2(p.x * blockScale, p.y * blockScale);
+				Vector2 c = new Vector2(p.x, p.y);
 				Vector2 lb = new Vector2(c.x - h, c.y - h), rb = new Vector2(c.x + h, c.y - h);
 				Vector2 rt = new Vector2(c.x + h, c.y + h), lt = new Vector2(c.x - h, c.y + h);
 				// counter-clockwise, the cell on the left of each edge
@@ -63,7 +64,7 @@ namespace PriveLio
 				Vector2 start = new List<Vector2>(edges.Keys)[0], at = start;
 				do
 				{
-					loop.Add(at);
+					loop.Add(at * blockScale);
 					Vector2 next = edges[at];
 					edges.Remove(at);
 					at = next;
