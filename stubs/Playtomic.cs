@@ -10,13 +10,12 @@ namespace Playtomic
 {
 	public class Playtomic : MonoBehaviour
 	{
-		internal static string publicKey, privateKey, apiUrl;
+		internal static string publicKey, apiUrl;
 		static Playtomic runner;
 
 		public static void Initialize(string publicKey, string privateKey, string apiUrl)
 		{
 			Playtomic.publicKey = publicKey;
-			Playtomic.privateKey = privateKey;
 			Playtomic.apiUrl = apiUrl;
 		}
 

@@ -38,12 +38,9 @@ namespace PriveLio
 	/** ads: only their state; no banner is shown */
 	public class AdManager
 	{
-		public bool Started { get; private set; }
-		public readonly List<string> shownAds = new List<string>();
-
-		public void StartAdManager() { Started = true; Debug.Log("AdManager: started"); }
-		public void DestroyAdManager() { Started = false; Debug.Log("AdManager: destroyed"); }
-		public void ShowAd(string placement, bool interstitial) { if (Started) shownAds.Add(placement); Debug.Log("AdManager: ad " + placement); }
+		public void StartAdManager() { Debug.Log("AdManager: started"); }
+		public void DestroyAdManager() { Debug.Log("AdManager: destroyed"); }
+		public void ShowAd(string placement, bool interstitial) { Debug.Log("AdManager: ad " + placement); }
 		public static int GetBannerHeightInPixel() { return 0; }
 	}
 

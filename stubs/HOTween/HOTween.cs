@@ -48,7 +48,7 @@ namespace Holoville.HOTween.Plugins
 
 namespace Holoville.HOTween
 {
-	public enum EaseType { Linear, EaseInQuad, EaseOutQuad, EaseInOutQuad, EaseInQuart, EaseOutBack, EaseOutElastic, EaseOutBounce }
+	public enum EaseType { Linear, EaseOutQuad, EaseInOutQuad, EaseInQuart, EaseOutBack, EaseOutElastic, EaseOutBounce }
 	public enum LoopType { Restart, Yoyo }
 
 	public abstract class TweenParmsBase<T> where T : TweenParmsBase<T>
@@ -253,7 +253,6 @@ namespace Holoville.HOTween
 			switch (type)
 			{
 				case EaseType.Linear: return t;
-				case EaseType.EaseInQuad: return t * t;
 				case EaseType.EaseOutQuad: return t * (2 - t);
 				case EaseType.EaseInOutQuad: return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
 				case EaseType.EaseInQuart: return t * t * t * t;
@@ -362,7 +361,6 @@ namespace Holoville.HOTween
 		public static void Complete(int intId) { foreach (var t in Matching(t => t.intId == intId)) t.Complete(); }
 		public static void Complete(string id) { foreach (var t in Matching(t => t.id == id)) t.Complete(); }
 		public static void Kill(int intId) { foreach (var t in Matching(t => t.intId == intId)) t.Kill(); }
-		public static void Kill(string id) { foreach (var t in Matching(t => t.id == id)) t.Kill(); }
 		public static bool IsTweening(int intId) { return Matching(t => t.intId == intId).Count > 0; }
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 18.4f;
 		public float depth;
 		public int pixelWidth = 720, pixelHeight = 1280;
@@ -104,8 +103,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public int playCount;
-		public void Play() { playCount++; }
+		public void Play() { }
 	}
 
 	public enum TouchScreenKeyboardType { Default }

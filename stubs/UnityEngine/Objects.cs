@@ -204,11 +204,10 @@ namespace UnityEngine
 			foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, found);
 		}
 
-		public void SendMessage(string methodName) { Dispatch(methodName, false, null, true); }
-		public void SendMessage(string methodName, object value) { Dispatch(methodName, true, value, true); }
-		internal bool SendMessageOptional(string methodName, object value = null) { return Dispatch(methodName, value != null, value, false); }
+		public void SendMessage(string methodName) { Dispatch(methodName, false, null); }
+		public void SendMessage(string methodName, object value) { Dispatch(methodName, true, value); }
 
-		bool Dispatch(string methodName, bool hasValue, object value, bool requireReceiver)
+		void Dispatch(string methodName, bool hasValue, object value)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
@@ -218,9 +217,8 @@ namespace UnityEngine
 				received = true;
 				Engine.Call(c, m, hasValue, value);
 			}
-			if (!received && requireReceiver)
+			if (!received)
 				Debug.LogError(string.Format("SendMessage {0} has no receiver on {1}!", methodName, name));
-			return received;
 		}
 	}
 
@@ -291,7 +289,6 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 
 		public Vector3 position

@@ -55,7 +55,7 @@ namespace UnityEngine
 			foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)))
 			{
 				string v = pair.Value.Substring(2);
-				values[pair.Key] = pair.Value[0] == 'i' ? int.Parse(v) : pair.Value[0] == 'f' ? (object)float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : v;
+				values[pair.Key] = pair.Value[0] == 'i' ? (object)int.Parse(v) : v;
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace UnityEngine
 			var typed = new Dictionary<string, string>();
 			foreach (var pair in values)
 			{
-				string kind = pair.Value is int ? "i:" : pair.Value is float ? "f:" : "s:";
+				string kind = pair.Value is int ? "i:" : "s:";
 				typed[pair.Key] = kind + Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(typed));
@@ -74,10 +74,8 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value ?? ""; }
 		public static int GetInt(string key, int defaultValue = 0) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 	}
 

@@ -169,16 +169,13 @@ namespace UnityEngine
 		public static float Abs(float a) { return Math.Abs(a); }
 		public static float Sqrt(float a) { return (float)Math.Sqrt(a); }
 		public static float Sin(float a) { return (float)Math.Sin(a); }
-		public static float Cos(float a) { return (float)Math.Cos(a); }
 		public static float Pow(float a, float b) { return (float)Math.Pow(a, b); }
 		public static float Clamp01(float a) { return Math.Clamp(a, 0f, 1f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 	}
 
 	public static class Random
 	{
 		static System.Random generator = new System.Random();
-		public static int seed { set { generator = new System.Random(value); } }
 		/** max is exclusive for ints, as in the engine */
 		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }

@@ -20,8 +20,7 @@ public class tk2dTextMesh : MonoBehaviour
 {
 	public string text = "";
 	public Color color = Color.white;
-	public int commits;
-	public void Commit() { commits++; }
+	public void Commit() { }
 }
 
 [System.Serializable]

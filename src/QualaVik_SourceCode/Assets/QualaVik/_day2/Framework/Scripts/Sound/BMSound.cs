@@ -1,13 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// What plays and at which pitch; the sound itself is the device's.
+/// The sound player; the sound itself is the device's.
 /// </summary>
 public class BMSound
 {
 	static BMSound instance;
-	readonly Dictionary<string, float> pitches = new Dictionary<string, float>();
 
 	public static BMSound Instance
 	{
@@ -21,13 +19,6 @@ public class BMSound
 
 	public void SetPitch(string soundName, float pitch, bool smooth)
 	{
-		pitches[soundName] = pitch;
-	}
-
-	public float GetPitch(string soundName)
-	{
-		float pitch;
-		return pitches.TryGetValue(soundName, out pitch) ? pitch : 1f;
 	}
 }
 
@@ -38,9 +29,6 @@ public static class BMSoundHelper
 
 	/** the background music playing now, or null */
 	public static string CurrentBGM { get; private set; }
-
-	/** the last sound effect played */
-	public static string LastSFX { get; private set; }
 
 	public static bool EnableBGM
 	{
@@ -66,8 +54,6 @@ public static class BMSoundHelper
 
 	public static void Play(string soundName, bool loop = false, float volume = 1f)
 	{
-		if (EnableSFX)
-			LastSFX = soundName;
 	}
 
 	public static void PlayBGM(string soundName, float fadeInSec = 0f, bool loop = true, bool restart = false)
