@@ -62,5 +62,6 @@ public class SaveTests
 		BlockJam game = Game.Find<BlockJam>();
 		Assert.Equal(1234, game.CurrentScore);
 		Assert.Equal(new[] { 0, 1, 2 }, Filled(game));
+		Assert.Equal(6, game.blockManager.Blocks.Count);
 	}
 }

@@ -55,7 +55,7 @@ public class BlockManager : MonoBehaviour
 
         if (blocks.Count < maxBlockCount)
         {
-            for (int i = 0; i < maxBlockCount - blocks.Count; i++)
+            for (int i = blocks.Count; i < maxBlockCount; i++)
             {
                 blocks.Add(GetBlock(BJConst.BLOCK_TYPE.COUNT));
             }
@@ -86,7 +86,7 @@ public class BlockManager : MonoBehaviour
     public Sequence UpdateList()
     {
         // remove placed block
-        for (int i = 0; i < blocks.Count; i++)
+        for (int i = blocks.Count - 1; i >= 0; i--)
         {
             if (blocks[i].State != RECYCLE_STATE.OCCUPIED)
             {
@@ -96,7 +96,7 @@ public class BlockManager : MonoBehaviour
 
         if (isTutorial)
         {
-            for (int i = 0; i < maxBlockCount - blocks.Count; i++)
+            for (int i = blocks.Count; i < maxBlockCount; i++)
             {
                 BJConst.BLOCK_TYPE type = BJConst.BLOCK_TYPE.B0;
                 Block.ROTATION rotation = Block.ROTATION.A0;
@@ -106,7 +106,7 @@ public class BlockManager : MonoBehaviour
         }
         else
         {
-            for (int i = 0; i < maxBlockCount - blocks.Count; i++)
+            for (int i = blocks.Count; i < maxBlockCount; i++)
             {
                 blocks.Add(GetBlock(BJConst.BLOCK_TYPE.COUNT));
                 RestrictSameBlock();
