@@ -63,7 +63,7 @@ public static partial class Prefabs
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
-		Child(go, "camera").AddComponent<Camera>();
+		Child(go, "camera", 0, 0, -10).AddComponent<Camera>();
 		buttonSlots[go] = 0;
 		return go;
 	}

@@ -22,6 +22,8 @@ public class TutorialTests
 		Game.Place(tutorial, 1, 0, 2);
 		Game.Place(tutorial, 1, 3, 2);
 		Assert.Contains("\"Great!\"", Game.Screen());
+		Game.Place(tutorial, 1, 0, 2);
+		Assert.Equal(0, tutorial.board.Tiles.Count(t => t.HasBlock));
 		Game.Wait(3f);
 
 		Assert.Equal(new[] { 2, 7, 12, 17, 22 }, tutorial.board.Tiles.Where(t => t.CanPlaceBlock).Select(t => t.Index));

@@ -134,7 +134,7 @@ public class tk2dUIManager : MonoBehaviour
 		return cam;
 	}
 
-	/** the front-most active item whose enabled BoxCollider holds the screen point */
+	/** the front-most active item, in front of its camera, whose enabled BoxCollider holds the screen point */
 	public tk2dUIItem RaycastForUIItem(Vector2 screenPos)
 	{
 		tk2dUIItem best = null;
@@ -146,7 +146,7 @@ public class tk2dUIManager : MonoBehaviour
 			Camera cam = CameraOf(item, cameras);
 			if (box == null || !box.enabled || cam == null) continue;
 			Bounds b = box.bounds;
-			if (!b.Contains2D(cam.ScreenToWorldPoint(screenPos))) continue;
+			if (b.max.z < cam.transform.position.z || !b.Contains2D(cam.ScreenToWorldPoint(screenPos))) continue;
 			if (cam.depth > bestDepth || (cam.depth == bestDepth && b.center.z < bestZ))
 			{
 				best = item; bestDepth = cam.depth; bestZ = b.center.z;

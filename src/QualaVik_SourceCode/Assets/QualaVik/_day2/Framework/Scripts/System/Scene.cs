@@ -142,7 +142,10 @@ public static class Scene
 	public static void ShowOverlay(string overlayName)
 	{
 		if (R.overlay != null)
+		{
+			R.overlay.Handler<IUIOverlay>().OnLeaveUIOveray();
 			UnityEngine.Object.Destroy(R.overlay.root);
+		}
 
 		R.overlay = Open(overlayName, OVERLAY_DEPTH);
 		R.overlay.Handler<IUIOverlay>().OnEnterUIOveray(null);
@@ -207,7 +210,7 @@ public static class Scene
 		{
 			blocker = new GameObject("Blocker");
 			blocker.transform.parent = cam.transform;
-			blocker.transform.localPosition = new Vector3(0, 0, -50);
+			blocker.transform.localPosition = new Vector3(0, 0, 1);
 			blocker.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 1);
 			blocker.AddComponent<tk2dUIItem>();
 			R.blockers[cam] = blocker;
