@@ -32,6 +32,7 @@ public class PresentTests
 		Game.Wait(3f);
 		Assert.Equal(new[] { "PresentPopup" }, Scene.OpenPopupNames());
 		Assert.True(Game.Press("OnClickOpen"));
+		Assert.True(Game.Press("OnClickOpen"));
 		Game.Wait(2f);
 
 		Assert.Equal(1, Wallet.GetItemCount("yumyum"));

@@ -69,6 +69,12 @@ public class TournamentTests
 				Assert.True(Game.Press("OnClickViewWinnerOK"));
 				WaitFor(() => Game.Screen().Contains("\"Tester_1\"") && Game.Screen().Contains("\"1,240\""));
 				Assert.Contains("\"#1\"", Game.Screen());
+
+				Assert.True(Game.Press("OnClickEditPlayerName"));
+				Assert.True(Game.Press("OnClickEditName"));
+				Assert.True(Game.Press("OnClicCloseArea"));
+				Assert.True(Game.Press("OnClickClose"));
+				Assert.DoesNotContain("EditPlayerNamePopup", Scene.OpenPopupNames());
 			}
 			finally
 			{

@@ -117,6 +117,7 @@ public class EditPlayerNamePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         if(CanCloseKeyboard())
         {
             CloseKeyboardAndMoveDownBody();
+            didClickClose = false;
             return;
         }
 

@@ -44,6 +44,7 @@ public class PresentPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
     public Transform giftBoxForOpen;
     #endregion
     private bool didClickClose;
+    private bool didClickOpen;
 
     #region MonoBehaviour Method
     
@@ -126,6 +127,9 @@ public class PresentPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
     }
     
     void OnClickOpen() {
+        if(didClickOpen) return;
+        didClickOpen = true;
+
         StartCoroutine(coOpenGiftBox());
     }
     
@@ -184,6 +188,7 @@ public class PresentPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
             case BJConst.FREEGIFT_STATE.CAN_RECIEVE:
                 giftBoxForOpen.localPosition = new Vector3(0, 0, -1.0f);
                 giftBoxForOpen.localScale = Vector3.one;
+                didClickOpen = false;
                 break;
             case BJConst.FREEGIFT_STATE.RECEIVED_CAN_REQUEST:
                 break;
