@@ -259,6 +259,8 @@ public class Block : BMRecycler
 
 	int GetTileCount()
 	{
+		if(BJHelper.CurrentMode == BJConst.GAME_MODE.PLUS)
+			return tiles.Count;
 		int tileCount = 0;
 		switch(type)
 		{

@@ -38,7 +38,7 @@ public class BombTests
 	}
 
 	[Fact]
-	public void BombsComeOnTheFifthPlacement_OneAtZeroEndsTheGame_RetryIsPlayable()
+	public void BombsComeOnTheFifthPlacement_ADefusedOneIsCounted_OneAtZeroEndsTheGame_RetryIsPlayable()
 	{
 		Start.Fresh();
 		PlayerPrefs.SetInt("FINISH_TUTORIAL_BOMB", 1);
@@ -53,6 +53,11 @@ public class BombTests
 		Game.Place(game, 1, 9, 9);
 		Assert.Equal(1, game.board.Tiles.Count(t => t.HasBomb));
 		Assert.Equal(9, game.board.Tiles.First(t => t.HasBomb).BombTimer);
+
+		Boards.Set(game, Boards.Plan((x, y) => y > 0 || x == 0 ? Boards.Empty : x == 5 ? new[] { 1, 0, 1, 9 } : null), 0, 0, 0);
+		Game.Place(game, 1, 0, 0);
+		Assert.Equal(0, game.board.Tiles.Count(t => t.HasBomb));
+		Assert.Equal(1, PlayerPrefs.GetInt("ACHIEVEMENT_REMOVED_BOMB_COUNT"));
 
 		int[][] plan = Boards.Plan((x, y) => y == 0 && x < 3 ? null : Boards.Empty);
 		plan[1] = new[] { 1, 0, 1, 1 };

@@ -37,6 +37,10 @@ public class PlusTests
 		Assert.Equal(new[] { 5, 5, 6 }, game.blockManager.Blocks.Take(3).Select(b => b.Tiles.Count));
 		Assert.Equal(BJConst.COLOR_PLUSMODE[6], game.blockManager.Blocks[0].Tiles[0].bg.color);
 
+		Boards.Set(game, Boards.Plan((x, y) => Boards.Empty), 2, 5, 0);
+		Game.Wait(15.3f);
+		Assert.Equal(new[] { false, true, false }, game.blockManager.Blocks.Take(3).Select(b => b.transform.localScale.x > BJConst.BLOCK_GEN_SIZE.x));
+
 		Boards.EndGame(game, 0);
 		Assert.Equal(10, PlayerPrefs.GetInt("HIGHSCORE_PLUS_AMOUNT"));
 		Assert.Equal(5000, PlayerPrefs.GetInt("HIGHSCORE_AMOUNT"));

@@ -568,6 +568,7 @@ public class BlockJam : MonoBehaviour
 		// check total removed bomb achvaements
 		int totalRemovedBombCount = PlayerPrefs.GetInt("ACHIEVEMENT_REMOVED_BOMB_COUNT", 0);
 		totalRemovedBombCount += removedBombCount;
+		PlayerPrefs.SetInt("ACHIEVEMENT_REMOVED_BOMB_COUNT", totalRemovedBombCount);
 		if (totalRemovedBombCount >= 10)
 		{
 			// bomb squad

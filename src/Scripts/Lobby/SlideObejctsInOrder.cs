@@ -59,6 +59,9 @@ public class SlideObejctsInOrder : MonoBehaviour
 			// Set to deactivated postion first.
 			for( int i = 0; i < objects.Length; ++i )
 			{
+				if( objects[ i ].GetComponent<tk2dUIItem>() != null )
+					continue;
+
 				Vector3 deactivatedPos = objects[ i ].localPosition;
 				deactivatedPos.y -= animationDistance;
 				objects[ i ].localPosition = deactivatedPos;
