@@ -297,10 +297,10 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 				for (int i = 0; i < blockJam.board.Tiles.Count; i++) {
 						int tileState				= (int)blockJam.board.Tiles[i].BoardType;
 						int tileBlockType		= (int)blockJam.board.Tiles[i].BlockType;
-						int hasArray					= blockJam.board.Tiles[i].HasBlock == true ? 1 : 0;
+						int hasBlock					= blockJam.board.Tiles[i].HasBlock == true ? 1 : 0;
 						int bombTimer						= blockJam.board.Tiles[i].BombTimer;
 						
-						boardState.Add(new int[]{tileState, tileBlockType, hasArray, bombTimer});
+						boardState.Add(new int[]{tileState, tileBlockType, hasBlock, bombTimer});
 				}
 				
 				DataContainer<Data.Root>.Data.instantSaveData.saveCurrentScore		= blockJam.CurrentScore;
@@ -415,9 +415,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 				}
 				
 				string pref			= "BlockJam_Save_Previous_0";
-				string iteamCountStr= PlayerPrefs.GetString(pref);
+				string previousMoveStr= PlayerPrefs.GetString(pref);
 				
-				bool state			= string.IsNullOrEmpty(iteamCountStr) == false && 
+				bool state			= string.IsNullOrEmpty(previousMoveStr) == false && 
 						DataContainer<Data.Root>.Data.instantSaveData.useableUndoCount > 0;
 				
 				for (int i = 0; i < undoButtons.Length; i++) {

@@ -462,7 +462,7 @@ public class BlockJam : MonoBehaviour
 	{
 		Debugger.Assert(null != b, "CheckTargetBoardTile : parameter b is null");
 
-		List<BoardTile> retTargetTilenames = new List<BoardTile>();
+		List<BoardTile> retTargetTiles = new List<BoardTile>();
 		for (int i = 0; i < selectedBlock.Tiles.Count; i++)
 		{
 			// 선택 블록 부모 개체로부터 보더 타일을 반환하는 방식으로 구현했었으나
@@ -485,10 +485,10 @@ public class BlockJam : MonoBehaviour
 			if (false == boardTile.CanPlaceBlock)
 				return null;
 				
-			retTargetTilenames.Add(boardTile);
+			retTargetTiles.Add(boardTile);
 		}
 		
-		return retTargetTilenames;
+		return retTargetTiles;
 	}
 
 	IEnumerator coPlaceBlock(List<BoardTile> targetTiles)

@@ -134,14 +134,14 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 		
 		private				Holoville.HOTween.Sequence AnimatePlayButotnIdle(){
 				playButton.localRotation = Quaternion.identity;
-				Holoville.HOTween.Sequence seqAJ = new Holoville.HOTween.Sequence(new SequenceParms().IntId(playButton.GetInstanceID()));
+				Holoville.HOTween.Sequence seq = new Holoville.HOTween.Sequence(new SequenceParms().IntId(playButton.GetInstanceID()));
 				
 				TweenParms parms = new TweenParms().Prop("localRotation", Vector3.forward * 5, false).Ease(EaseType.EaseOutQuad);
-				seqAJ.Append(HOTween.To(playButton, 0.3f, parms));
+				seq.Append(HOTween.To(playButton, 0.3f, parms));
 				parms = new TweenParms().Prop("localRotation", Quaternion.identity, false).Ease(EaseType.EaseOutElastic);
-				seqAJ.Append(HOTween.To(playButton, 0.5f, parms));
-				seqAJ.Play();
-				return seqAJ;
+				seq.Append(HOTween.To(playButton, 0.5f, parms));
+				seq.Play();
+				return seq;
 		}
 		
 		private				void CheckAchievedTutorial(){

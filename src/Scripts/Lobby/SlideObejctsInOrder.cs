@@ -26,10 +26,10 @@ public class SlideObejctsInOrder : MonoBehaviour
 		Sequence sequence = new Sequence();
 		for( int i = 0; i < objects.Length; ++i )
 		{
-			var tweet = objects[ i ].GetComponent<tk2dUIItem>();
-			if( tweet != null )
+			var uiItem = objects[ i ].GetComponent<tk2dUIItem>();
+			if( uiItem != null )
 			{
-				sequence.Insert( ANIMATION_GAP * i, AnimateButotnIdle( tweet.transform ) );
+				sequence.Insert( ANIMATION_GAP * i, AnimateButotnIdle( uiItem.transform ) );
 				continue;
 			}
 
@@ -69,10 +69,10 @@ public class SlideObejctsInOrder : MonoBehaviour
 		}
 
 		Sequence sequence = new Sequence();
-		var tweet = objects[ idx ].GetComponent<tk2dUIItem>();
-		if( tweet != null )
+		var uiItem = objects[ idx ].GetComponent<tk2dUIItem>();
+		if( uiItem != null )
 		{
-			sequence.Insert( 0f, AnimateButotnIdle( tweet.transform ) );
+			sequence.Insert( 0f, AnimateButotnIdle( uiItem.transform ) );
 			sequence.Play();
 
 			return sequence;

@@ -48,10 +48,10 @@ public class GiftPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
     {
         foreach (var item in plan.items)
         {
-            var item_id = Context.UncleBill.GetShopItemByID(item.item);
-            Debugger.Assert(item_id != null);
-            if (item_id == null) continue;
-            foreach (var reward in item_id.rewards)
+            var shopItem = Context.UncleBill.GetShopItemByID(item.item);
+            Debugger.Assert(shopItem != null);
+            if (shopItem == null) continue;
+            foreach (var reward in shopItem.rewards)
             {
                 Wallet.Gain(reward.itemId, reward.count, null);
             }

@@ -96,11 +96,11 @@ public class TutorialYumyum : MonoBehaviour
 
 	private void AlignYumyumsAndBlocksPosition()
 	{
-		Vector3 yumyumLocalPos = yumyum.transform.position;
-		Vector3 blockManagerLocalPos = blockManagerContainer.position;
+		Vector3 yumyumPos = yumyum.transform.position;
+		Vector3 blockManagerPos = blockManagerContainer.position;
 
-		Vector3 targetY = new Vector3( yumyumLocalPos.x, yumyumLocalPos.y, yumyums[ 0 ].position.z );
-		Vector3 targetB = new Vector3( blockManagerLocalPos.x, blockManagerLocalPos.y, blocks[ 0 ].position.z );
+		Vector3 targetY = new Vector3( yumyumPos.x, yumyumPos.y, yumyums[ 0 ].position.z );
+		Vector3 targetB = new Vector3( blockManagerPos.x, blockManagerPos.y, blocks[ 0 ].position.z );
 
 		for( int i = 0; i < yumyums.Length; ++i )
 			yumyums[ i ].position = targetY;

@@ -349,12 +349,12 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
             print("___ [Last] No ranking data : " + mode.ToString());
         } 
         else {
-            var modes = modeWinners[(int)mode];
-            int max = modes.Length;
+            var winners = modeWinners[(int)mode];
+            int max = winners.Length;
             for (int i = 0; i < results.Count-1; ++i) {
                 if (i >= max) break;
                 Dictionary<string, object> card = HashtableToDictionary<string, object>((Hashtable)results[i]);
-                modes[i].SetData(card);
+                winners[i].SetData(card);
             }
 
             Dictionary<string, object> myScoreCard = null;
