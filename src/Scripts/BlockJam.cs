@@ -130,7 +130,7 @@ public class BlockJam : MonoBehaviour
 			{
 				ShowHint();
 			});
-			hintSeq.AppendInterval(1f);
+			hintSeq.AppendInterval(BJConst.HINT_TIMER_REPEAT_SEC);
 			hintSeq.loops = -1;
 			hintSeq.Play();
 			
@@ -549,7 +549,7 @@ public class BlockJam : MonoBehaviour
 		
 		int			scoreFromBlock = selectedBlockTileCount * 10;
 		int			scoreFromLine = this.GetScorePerRemovedLine(removedLineCount);
-		int			scoreFromBomb = removedBombCount * 100;
+		int			scoreFromBomb = removedBombCount * BJConst.BOMBMODE_SCORE_AMOUNT;
 		int			scoreSum = scoreFromLine + scoreFromBlock + scoreFromBomb;
 
 		UpdateScore(scoreSum);
@@ -601,8 +601,7 @@ public class BlockJam : MonoBehaviour
 
 		if (this.gameMode == BJConst.GAME_MODE.BOMB)
 		{
-			int birthBombInterval = 5;
-			bool needBomb = DataContainer<Data.Root>.Data.instantSaveData.placedBlockCount % birthBombInterval == 0;
+			bool needBomb = DataContainer<Data.Root>.Data.instantSaveData.placedBlockCount % BJConst.BOMBMODE_BIRTH_BOMB_INTERVAL_BY_MOVE == 0;
 			if (true == needBomb)
 				this.GenerateBomb();
 		}
@@ -747,7 +746,7 @@ public class BlockJam : MonoBehaviour
 			yield return new WaitForSeconds(.1f);
 
 		bool didSeeUnlockPlusPopup = true;
-		if (false == DataContainer<Data.Root>.Data.instantSaveData.unlockPlusMode && playedGameCount >= 20)
+		if (false == DataContainer<Data.Root>.Data.instantSaveData.unlockPlusMode && playedGameCount >= BJConst.PLAY_COUNT_FOR_UNLOCK_PLUSMODE)
 		{
 			didSeeUnlockPlusPopup = false;
 
@@ -922,7 +921,7 @@ public class BlockJam : MonoBehaviour
 		// 1줄 - 100, 2줄 - 300, 3줄 - 600, 4줄 - 1000, 5줄 - 1500
 		// (order.n + 1) * 50 * order.n
 		
-		return (count + 1) * FANLETTER_SHOW_INTERVAL * count;
+		return (count + 1) * 50 * count;
 	}
 	
 
@@ -955,7 +954,7 @@ public class BlockJam : MonoBehaviour
 	{
 		List<Block> bl = new List<Block>();		
 		
-		for (int i = 0; i < blockManager.Blocks.Count - 3; ++i)
+		for (int i = 0; i < blockManager.Blocks.Count - BJConst.PREPARE_BLOCK_COUNT; ++i)
 		{
 			if (this.CheckCanPlaceCurrentBlocksOnBoard(blockManager.Blocks[i]) > 0)
 				bl.Add(blockManager.Blocks[i]);
@@ -1294,7 +1293,7 @@ public class BlockJam : MonoBehaviour
 	{
 		// exclude row and column matching block
 		int canPlaceCount = 0;
-		for (int i = 0; i < blockManager.Blocks.Count - 3; ++i)
+		for (int i = 0; i < blockManager.Blocks.Count - BJConst.PREPARE_BLOCK_COUNT; ++i)
 		{
 			if (this.CheckCanPlaceCurrentBlocksOnBoard(blockManager.Blocks[i]) > 0)
 				canPlaceCount++;
@@ -1566,10 +1565,8 @@ public class BlockJam : MonoBehaviour
 		
 
 		// determine how many bomb should we show
-		int maxBombCount = 4;
-		int bombCountByInterval = 10000;
-		int bombCountByScore = currentScore / bombCountByInterval + 1;
-		int bombLastCount = Mathf.Min(maxBombCount - BoardTile.wholeBombCount, bombCountByScore);
+		int bombCountByScore = currentScore / BJConst.BOMBMODE_BIRTH_AMOUNT_INTERVAL_BY_SCORE + 1;
+		int bombLastCount = Mathf.Min(BJConst.BOMBMODE_MAX_BOMB_COUNT - BoardTile.wholeBombCount, bombCountByScore);
 		
 		// birth bomb
 		for ( int i = bombLastCount; i > 0; --i)

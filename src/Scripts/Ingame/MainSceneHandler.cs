@@ -53,7 +53,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 		}
 		
 		private				void OnClickPlayClassic(){
-				PlayerPrefs.SetInt("GAMEMODE", 0);
+				PlayerPrefs.SetInt("GAMEMODE", (int)BJConst.GAME_MODE.CLASSIC);
 				PlayerPrefs.Save();
 				BMSoundHelper.Play("button");
 				Scene.ChangeTo("PlayScene");
@@ -63,7 +63,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 				bool isUnlockBombMode = DataContainer<Data.Root>.Data.instantSaveData.unlockBombMode;
 				
 				if (isUnlockBombMode == true){
-						PlayerPrefs.SetInt("GAMEMODE", 1);
+						PlayerPrefs.SetInt("GAMEMODE", (int)BJConst.GAME_MODE.BOMB);
 						PlayerPrefs.Save();
 						BMSoundHelper.Play("button");
 						Scene.ChangeTo("PlayScene");
@@ -76,7 +76,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 				bool isUnlockPlusMode = DataContainer<Data.Root>.Data.instantSaveData.unlockPlusMode;
 				
 				if (isUnlockPlusMode == true){
-						PlayerPrefs.SetInt("GAMEMODE", 2);
+						PlayerPrefs.SetInt("GAMEMODE", (int)BJConst.GAME_MODE.PLUS);
 						PlayerPrefs.Save();
 						BMSoundHelper.Play("button");
 						Scene.ChangeTo("PlayScene");

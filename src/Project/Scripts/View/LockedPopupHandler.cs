@@ -35,7 +35,7 @@ public class LockedPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
     void UpdateUI(BJConst.GAME_MODE _mode)
     {
         int playCount = PlayerPrefs.GetInt("PLAYED_GAME_COUNT");
-        string appendText = string.Format("{0} / {1}", playCount, 20);
+        string appendText = string.Format("{0} / {1}", playCount, BJConst.PLAY_COUNT_FOR_UNLOCK_PLUSMODE);
         plusModeCounterLabel.text = appendText;
 
         for(int i = 0; i < modes.Length; ++i)

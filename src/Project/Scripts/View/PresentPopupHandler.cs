@@ -98,7 +98,7 @@ public class PresentPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
         DWATTHelper.logEvent("FreeGiftPopup", "REQUEST_CLICKED", "1");
         BMSoundHelper.Play("button", false, 1.0f);
         BMRegenTimer.Add("PRESENT_TRAGET_DATE");
-        BMRegenTimer.AddDays("PRESENT_TRAGET_DATE", 1);
+        BMRegenTimer.AddDays("PRESENT_TRAGET_DATE", BJConst.PRESENT_PREPARE_DAY);
 
         bool on = PlayerPrefs.GetInt("NEED_NOTIFICATION") == (int)Flag.ON;
         if(on)

@@ -71,7 +71,7 @@ public class TutorialYumyum : MonoBehaviour
 		{
 			yumyum.ActiveCollider( true );
 			yumyum.ActiveBallon( true );
-			DataContainer<Data.Root>.Data.instantSaveData.useableYumyumCount = 3;
+			DataContainer<Data.Root>.Data.instantSaveData.useableYumyumCount = BJConst.MAX_YUMYUM_COUNT_PER_PLAY;
 			SaveInstantData.SerializeGame( DataContainer<Data.Root>.Data.instantSaveData );
 			PriveLio.Wallet.Gain( "yumyum", 1, null );
 			PriveLio.Wallet.Save();

@@ -11,7 +11,7 @@ public class BlockManager : MonoBehaviour
 
     private List<Block> blocks = new List<Block>();
     private List<Vector3> seatPositions;
-    private int maxBlockCount = BJConst.MAX_GEN_BLOCK_COUNT + 3;
+    private int maxBlockCount = BJConst.MAX_GEN_BLOCK_COUNT + BJConst.PREPARE_BLOCK_COUNT;
     private bool isTutorial = false;
     private List<int[][]> tutorialBlocks = new List<int[][]>();
     private BJConst.GAME_MODE gameMode;
