@@ -414,8 +414,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase , IGameScene {
 						undo.UpdateItemCountBubble();
 				}
 				
-				string pref			= "BlockJam_Save_Previous_0";
-				string previousMoveStr= PlayerPrefs.GetString(pref);
+				string previousMoveStr= PlayerPrefs.GetString("BlockJam_Save_Previous_0");
 				
 				bool state			= string.IsNullOrEmpty(previousMoveStr) == false && 
 						DataContainer<Data.Root>.Data.instantSaveData.useableUndoCount > 0;

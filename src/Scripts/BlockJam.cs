@@ -843,7 +843,7 @@ public class BlockJam : MonoBehaviour
 			if (true == canPutBlock)
 				canPlaceCount++;
 		}
-		return canPlaceCount++;
+		return canPlaceCount;
 	}
 
 	void UpdateScore(int amount)
@@ -1323,7 +1323,7 @@ public class BlockJam : MonoBehaviour
 				this.didSuccessLoadTimeData = true;
 			
 				string formatString = "yyyyMMddHHmmss";	//arbitrary format
-				string dateString = timeJson.text.ToString();	//Grab the text from www
+				string dateString = timeJson.text;	//Grab the text from www
 				DateTime serverDate = DateTime.ParseExact(dateString, formatString, null);
 				
 				didSuccessSave = false;
@@ -1354,14 +1354,9 @@ public class BlockJam : MonoBehaviour
 
 	void ResetPreviousMoveData()
 	{
-		string key2 = "BlockJam_Save_Previous_2";
-		PlayerPrefs.DeleteKey(key2);
-		
-		string key1 = "BlockJam_Save_Previous_1";
-		PlayerPrefs.DeleteKey(key1);
-		
-		string key0 = "BlockJam_Save_Previous_0";
-		PlayerPrefs.DeleteKey(key0);
+		PlayerPrefs.DeleteKey("BlockJam_Save_Previous_2");
+		PlayerPrefs.DeleteKey("BlockJam_Save_Previous_1");
+		PlayerPrefs.DeleteKey("BlockJam_Save_Previous_0");
 	}
 
 	void CheckYumyumTutorialTiming(int canPlaceCount)
@@ -1378,8 +1373,7 @@ public class BlockJam : MonoBehaviour
 	
 	bool DidAchieveYumyumTutorial()
 	{
-		bool DID_ACHIEVE_YUMYUM_TUTORIAL = true;
-		return PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM") == DID_ACHIEVE_YUMYUM_TUTORIAL;
+		return PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM");
 	}
 
 	void CheckYumyumWhenBeginBlockMove()

@@ -93,8 +93,7 @@ public class ResultPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 		BMSoundHelper.Play("button");
 		renderTextureCamera.gameObject.SetActive( true );
 
-		Texture2D tex = null;
-		tex = renderTextureCamera.BuildTexture2D();
+		Texture2D tex = renderTextureCamera.BuildTexture2D();
 		if( null == tex ) {
 			Debug.Log( "Fail to Build Texture2D" );
 		}
@@ -337,9 +336,8 @@ public class ResultPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 	
 	bool NeedFreePresent()
 	{
-		bool TRUE = true;
 		bool isYumyumEnoughExist = PriveLio.Wallet.GetItemCount("yumyum") >= 3;		
-		bool isFinishedAtTutorial = PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM") == TRUE;
+		bool isFinishedAtTutorial = PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM");
 		return (!isYumyumEnoughExist && isFinishedAtTutorial);
 	}
 

@@ -4,10 +4,6 @@ using UnityEngine;
 
 public class SaveInstantData
 {
-	public SaveInstantData()
-	{
-	}
-	
 	public static void SerializeGame(Data.InstantSave data)
 	{
 		using( var stream = new MemoryStream() )
@@ -52,16 +48,8 @@ public class SaveInstantData
 			using( var reader = new BinaryReader( stream ) )
 			{			
 				Data.InstantSave temp = new Data.InstantSave();
-				bool success = temp.LoadFrom( reader );
-				
-				if( success )
-				{
-					return temp;
-				}
-				else
-				{
-					return temp;
-				}
+				temp.LoadFrom( reader );
+				return temp;
 			}
 		}
 	}
@@ -79,16 +67,8 @@ public class SaveInstantData
 			using( var reader = new BinaryReader( stream ) )
 			{			
 				Data.InstantSave temp = new Data.InstantSave();
-				bool success = temp.LoadFrom( reader );
-				
-				if( success )
-				{
-					return temp;
-				}
-				else
-				{
-					return temp;
-				}
+				temp.LoadFrom( reader );
+				return temp;
 			}
 		}
 	}

@@ -34,10 +34,10 @@ public class Yumyum : MonoBehaviour {
 
 
 		private				void				Start(){
-				bool isFinishTutorial	= PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM")==true;
+				bool isFinishTutorial	= PlayerPrefs.HasKey("FINISH_TUTORIAL_YUMYUM");
 				UpdateItemCountBubble();
 
-				bool result	= (Wallet.GetItemCount("yumyum")>0)==true?true:isFinishTutorial;
+				bool result	= Wallet.GetItemCount("yumyum")>0 || isFinishTutorial;
 				ActiveBallon(result);
 				ActiveCollider(result);
 		}

@@ -220,8 +220,7 @@ public class PresentPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
     {
         PriveLio.Alarm.AllUnRegister();
         System.DateTime date = BMRegenTimer.GetDateTime("PRESENT_TRAGET_DATE");
-        string 
-        title = "FREE GIFT";
+        string title = "FREE GIFT";
         string message = "Collect your FREE gift now!";
         PriveLio.Alarm.Register(title, message, date, false);
     }

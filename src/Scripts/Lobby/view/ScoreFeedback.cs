@@ -8,10 +8,6 @@ public class ScoreFeedback : BMRecycler
 
 	public tk2dTextMesh label;
 
-	public ScoreFeedback()
-	{
-	}
-
 	public void Show( int _score, float _scale )
 	{		
 		SetLabel( _score );

@@ -47,7 +47,7 @@ public class TMFace : MonoBehaviour
 
 	public float AnimateIdle()
 	{
-		if( (int)currentState == (int)STATE.IDLE || faceAnimator.Playing )
+		if( currentState == STATE.IDLE || faceAnimator.Playing )
 			return 0f;
 
 		currentState = STATE.IDLE;

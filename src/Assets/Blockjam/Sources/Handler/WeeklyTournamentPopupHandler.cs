@@ -108,8 +108,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
         
         renderTextureCamera.gameObject.SetActive(true);
         
-        Texture2D t = null;
-        t = renderTextureCamera.BuildTexture2D();
+        Texture2D t = renderTextureCamera.BuildTexture2D();
 
         if (null == t)
             UnityEngine.Debug.Log("Fail to Build Texture2D");
@@ -324,7 +323,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
                     #endregion
 
                     userRankCardItem.SetData(card);
-                    userRankCardItem.transform.localPosition = new Vector3(0f, (float)i * -CARD_GAP - 1f, 0f);
+                    userRankCardItem.transform.localPosition = new Vector3(0f, i * -CARD_GAP - 1f, 0f);
                 }
             }
             #endregion 
@@ -337,7 +336,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
 
             #region Update Scroll Height
             int numOfUsers = isMyScoreCardRegister ? results.Count-1 : results.Count;
-            scrollCell.ContentLength = (float)numOfUsers * CARD_GAP;
+            scrollCell.ContentLength = numOfUsers * CARD_GAP;
             #endregion
         }
     }

@@ -275,15 +275,12 @@ public class BlockManager : MonoBehaviour
 
     private BJConst.BLOCK_TILE_COUNT GetRandomBlockTileCount()
     {
-        BJConst.BLOCK_TILE_COUNT count = (BJConst.BLOCK_TILE_COUNT)BMTool.Rand(0, 6);
-        return count;
+        return (BJConst.BLOCK_TILE_COUNT)BMTool.Rand(0, (int)BJConst.BLOCK_TILE_COUNT.COUNT);
     }
 
     private BJConst.BLOCK_TILE_COUNT_PLUSMODE GetRandomBlockTileCountForPlusMode()
     {
-        BJConst.BLOCK_TILE_COUNT_PLUSMODE count = 
-                            (BJConst.BLOCK_TILE_COUNT_PLUSMODE)BMTool.Rand(0, 6);
-        return count;
+        return (BJConst.BLOCK_TILE_COUNT_PLUSMODE)BMTool.Rand(0, (int)BJConst.BLOCK_TILE_COUNT_PLUSMODE.COUNT);
     }
 
     private BJConst.BLOCK_TYPE GetTutorialBlockType(int _modeIndex)

@@ -99,12 +99,10 @@ public class BoardTile : BMRecycler
 
     public void PlaceBomb()
     {
-        bool isExpectedState = true;
-        Debugger.Assert(enable || hasBlock == isExpectedState, "Can't place bomb on this boardTile");
+        Debugger.Assert(enable || hasBlock, "Can't place bomb on this boardTile");
 
         BMSoundHelper.Play("spark");
-        int bombDefaultCount = BOMB_DEFAULT_COUNT;
-        ActiveBomb(bombDefaultCount);
+        ActiveBomb(BOMB_DEFAULT_COUNT);
     }
 
     public void RemoveBlock()

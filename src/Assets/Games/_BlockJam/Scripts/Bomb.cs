@@ -62,7 +62,7 @@ public class Bomb : MonoBehaviour
 
     private IEnumerator coShowWarning()
     {
-        while (base.gameObject.activeSelf)
+        while (gameObject.activeSelf)
         {
             Sequence seq = new Sequence();
 

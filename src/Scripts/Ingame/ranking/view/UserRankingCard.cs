@@ -12,10 +12,6 @@ public class UserRankingCard : BMRecycler
 	
 	public ParticleSystem medalParticle;
 
-	public UserRankingCard()
-	{
-	}
-
 	public int Ranking { get; set; }
 
 	private void Awake()

@@ -13,10 +13,6 @@ public class WinnerOnPodium : MonoBehaviour
 	public float delaySec = 0f;
 
 	private Vector3 originalPos;
-	
-	public WinnerOnPodium()
-	{
-	}
 
 	private void Awake()
 	{
