@@ -1089,7 +1089,6 @@ public class BlockJam : MonoBehaviour
 		switch (param)
 		{
 			case "RATE":
-				// Task Rait app					
 				// 앱으로 이동하여 평점 주기
 				UncleBill.OpenStore(null, true );
 				break;

@@ -61,13 +61,10 @@ public class ResultPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 			UpdateUIPosByBannerHieght();
 		}
 
-		#region HERE DEFINE A YUMYUM PRESENT WITH A ID:  FreeGiftButtonForRequest
-		
 		if(NeedFreePresent() && ( BJHelper.GetCurrentPresentState() == BJConst.FREEGIFT_STATE.CAN_RECIEVE ) )
 		{
 			DWATTHelper.logEvent("FreeGiftButtonForRequest", "APPEARED", "1");
 		}
-		#endregion
 	}
 
 	public void OnLeavePopup() {}
@@ -129,13 +126,10 @@ public class ResultPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 
 	void OnClickPresent() {
 		BMSoundHelper.Play("button");
-		#region HERE DEFINE ANOTHER YUMYUM PRESENT WITH A ID:  FreeGiftButtonForRequest
-		
 		if(BJHelper.GetCurrentPresentState() == BJConst.FREEGIFT_STATE.CAN_RECIEVE)
 		{
 			DWATTHelper.logEvent("FreeGiftButtonForRequest", "CLICKED", "1");
 		}
-		#endregion
 		Scene.ShowPopup("PresentPopup", null, 
 		                (param) => {
 							UpdatePresentButtonState();
