@@ -205,7 +205,7 @@ public class Block : BMRecycler
 	/** Block Type별 랜덤 Rotation */
 	ROTATION GetRandomRotation(BJConst.BLOCK_TYPE _bt)
 	{
-		int totalRot = 4;
+		int totalRot = (int)ROTATION.COUNT;
 		int randRot = BMTool.Rand(0,totalRot);
 		switch(_bt)
 		{
@@ -231,7 +231,7 @@ public class Block : BMRecycler
 	/** PLUS GAME Block Type별 랜덤 Rotation */
 	ROTATION GetRandomRotationForPlusMode(BJConst.BLOCK_TYPE _bt)
 	{
-		int totalRot = 4;
+		int totalRot = (int)ROTATION.COUNT;
 		int randRot = BMTool.Rand(0,totalRot);
 		switch(_bt)
 		{

@@ -28,7 +28,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
     private DateTime serverDate;                                // from server (utc)
     private List<UserRankingCard> myrankingCardsInTop25 = new List<UserRankingCard>();   // UserScore is ranked 1~25
     private List<WinnerOnPodium[]> modeWinners = new List<WinnerOnPodium[]>();           // classic, bomb, plus(igrnore case)
-    private bool[] haveAttendedTournaments = new bool[3];
+    private bool[] haveAttendedTournaments = new bool[(int)BJConst.GAME_MODE.COUNT];
 
     private const float CARD_GAP = 1.7f;  // vertical gap between user score cards in ranking board
     private const int RETRY_COUNT = 500;
@@ -223,7 +223,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
             DWATTHelper.logEvent("WeeklyTournament_Test_Sec", "SUCCESS", time.ToString());
         }
 
-        haveAttendedTournaments = new bool[3];
+        haveAttendedTournaments = new bool[(int)BJConst.GAME_MODE.COUNT];
 
         Hashtable data = MiniJSON.jsonDecode(www.text) as Hashtable;
         if (data == null) {
@@ -431,7 +431,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
     }
 
     void UpdateRankingUIWhenChangedMode(BJConst.GAME_MODE _mode) {
-        for (int i = 0; i < 3; ++i) {
+        for (int i = 0; i < (int)BJConst.GAME_MODE.COUNT; ++i) {
             rankingTabs[i].IsOn = (int)_mode == i;
             rankingScrollArea[i].gameObject.SetActive((int)_mode == i);
         }
@@ -444,7 +444,7 @@ public class WeeklyTournamentPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
     }
 
     void UpdateWinnerUIWhenChangedMode(BJConst.GAME_MODE _mode) {
-        for (int i = 0; i < 3; ++i) {
+        for (int i = 0; i < (int)BJConst.GAME_MODE.COUNT; ++i) {
             winnerTabs[i].IsOn = (int)_mode == i;
             podiums[i].SetActive((int)_mode == i);
         }
